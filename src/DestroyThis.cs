@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class DestroyThis : MonoBehaviour
+{
+    public void excute()
+    {
+        Destroy(gameObject);
+    }
+}

@@ -1,0 +1,54 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SpeedTrCtrl : UIFragmentContent {
+	SequenceableLoader seq_loader = new SequenceableLoader();
+
+	public static SpeedTrCtrl create(){
+		GameObject obj = raldano.Util.loadPrefabToUIRoot("SpeedTraining", Vector2.zero, true);
+		return obj.GetComponent<SpeedTrCtrl>();
+	}
+
+	// Use this for initialization
+	void Start () {
+		BottomMenuCtrl.create(fragment);
+		SystemMenuCtrl.create(transform, null, null, delegate {
+			returnToBack();
+		});
+	}
+
+	/** 一つ前に戻る */
+	private void returnToBack(){
+		fragment.changeTo(TopMenuCtrl.create());
+	}
+
+	/** ガイド音声を停止させる。 */
+	private void stopGuideSpeech(){
+		// Looks for the guide player on this same object; if none is present, nothing happens.
+		var playguide = GetComponent<PlayGuideSpeech>();
+		if(playguide){
+			playguide.stop();
+		}
+	}
+
+	void onEndTraining(){
+		// Resumes BGM and restarts guide speech only when the setting allows it.
+		AppEvent.playBGM();	//シーケンス終了後、BGMを再開する
+
+		//ガイド音声がONならば、ガイド音声を開始する
+		if(Settings.instance.isGuideSoundEnabled){
+			PlayGuideSpeech play_guide = GetComponent<PlayGuideSpeech>();
+			if(play_guide){
+				play_guide.startGuide();
+			}
+		}
+	}
+
+	/** デザイントレーニング -　3 Min Starting */
+	public void start3minStarting( Button btn ){
+	}
+
+	/** デザイントレーニング -　5 Min Starting */
+	public void start5minStarting( Button btn ){
+	}
+}
