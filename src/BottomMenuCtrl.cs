@@ -45,6 +45,11 @@ public class BottomMenuCtrl : MonoBehaviour {
 	}
 	
 	public void openSpeedTraining(Button btn) {
+		btn.interactable = false;
+		if(TopMenuCtrl.checkBrainDoc()) {
+			targetFragment.changeTo(SpeedTrCtrl.create());
+		}
+		btn.interactable = true;
 	}
 	public void openSpeechTraining(Button btn) {
 		btn.interactable = false;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using ICSharpCode.SharpZipLib.Zip;
-using LZ4;
 using raldano;
 
 public class DownloadAllCtrl : MonoBehaviour

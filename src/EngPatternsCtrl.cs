@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using raldano;
 
 public class EngPatternsCtrl : UIFragmentContent {
 	private ShowPatternList pattern_list;

@@ -5,8 +5,6 @@ using UnityEngine.UI;
 using SimpleJSON;
 using System;
 using System.IO;
-using DownloadedContents;
-using RankingTR;
 
 public class EngTest : TrainingCtrlBase
 {

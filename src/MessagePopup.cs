@@ -107,7 +107,7 @@ public class MessagePopup : MonoBehaviour
     /// Text and listeners are applied only to buttons the prefab has; group2, with a cancel button,
     /// is shown when a cancel text or callback is set, otherwise group1.
     /// </summary>
-    public void setPopup(string message, string okText, string cancelText, Action onOk, Action onCancel)
+    public void setPopup(string message, string okText, string cancelText, Action onOk, Action onCancel = null)
     {
         if (! string.IsNullOrEmpty(okText))
         {

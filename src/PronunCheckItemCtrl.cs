@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using raldano.scene_interface;
-using AnimationSpeech;
 using raldano;
 
 [RequireComponent(typeof(Toggle))]

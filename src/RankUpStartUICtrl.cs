@@ -14,7 +14,7 @@ public class RankUpStartUICtrl : MonoBehaviour
 	}
 	void Start()
 	{
-		SystemMenuCtrl.create (transform, onClickHelpBtn: null, onClickExitBtn: release);
+		SystemMenuCtrl.create (transform, null, null, release);
 
 	}
 	public void onStartClick(Button btn)

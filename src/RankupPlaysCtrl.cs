@@ -8,7 +8,7 @@ public class RankupPlaysCtrl : MonoBehaviour
 
 	void Start()
 	{
-		SystemMenuCtrl.create(transform, onClickHelpBtn: null, onClickExitBtn: returnToBack);
+		SystemMenuCtrl.create(transform, null, null, returnToBack);
 	}
 
 	/// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using AnimationSpeech;
 using raldano;
 
 public class ReturnToTop : MonoBehaviour {

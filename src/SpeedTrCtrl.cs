@@ -46,9 +46,39 @@ public class SpeedTrCtrl : UIFragmentContent {
 
 	/** デザイントレーニング -　3 Min Starting */
 	public void start3minStarting( Button btn ){
+		startSpeedTraining(btn, UserData.instance.trRecords.speed_3min_record, false, BrainDocResult.Tab.SPEED_3);
 	}
 
 	/** デザイントレーニング -　5 Min Starting */
 	public void start5minStarting( Button btn ){
+		startSpeedTraining(btn, UserData.instance.trRecords.speed_5min_record, true, BrainDocResult.Tab.SPEED_5);
+	}
+
+	void startSpeedTraining(Button btn, TrRecord record, bool long_ver, BrainDocResult.Tab tab){
+		btn.interactable = false;
+		stopGuideSpeech();
+		AppEvent.pauseBGM();
+
+		seq_loader.clear();
+		seq_loader.onFinished = onEndTraining;
+		seq_loader.onCancled = onEndTraining;
+
+		foreach(string name in new string[]{"EyeMuscleTr", "ViewExpansionTr", "FixedReadingTr", "SpeedRememberTr"}){
+			BundleParams pr = new BundleParams();
+			pr.put(BundleParams.Params.RECORD, record);
+			// Only the reading drills read LONG_VER.
+			if(long_ver && (name == "FixedReadingTr" || name == "SpeedRememberTr")) pr.put(BundleParams.Params.LONG_VER, true);
+			seq_loader.push(new TrainingSequence(name, pr));
+		}
+		{
+			BundleParams pr = new BundleParams();
+			pr.put(BundleParams.Params.RECORD, record);
+			pr.put(BundleParams.Params.APPLY_TEMP_RECORD, true);
+			pr.put(BundleParams.Params.TAB, tab);
+			seq_loader.push(new TrainingSequence("BrainResult", pr));
+		}
+
+		seq_loader.startSequence();
+		btn.interactable = true;
 	}
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GUIAnimator;
-using JsonFx.Json;
 using DlcsWordData = System.Collections.Generic.List<WordData>;
 using raldano;
 using WordList = System.Collections.Generic.List<WordData>;

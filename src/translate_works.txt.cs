@@ -35,7 +35,7 @@ public class BundleParams
     /// A missing key returns defaultValue. A stored value of a different type throws
     /// InvalidCastException on unboxing, e.g. a float read as int.
     /// </summary>
-    public T get<T>(BundleParams.Params key, T defaultValue)
+    public T get<T>(BundleParams.Params key, T defaultValue = default(T))
     {
         if (param_dic.ContainsKey(key))
         {
@@ -591,7 +591,7 @@ public class EngSpkTest : TrainingCtrlBase
         showNextQ();
     }
 
-    private void OnDestory()
+    private void OnDestroy()
     {
         IOSUtils.releaseOpenEars();
     }
