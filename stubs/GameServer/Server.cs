@@ -21,6 +21,8 @@ namespace GameServer
 	{
 		// The password the client passes to ZipUtil (DownloadManager.unzip_withDefPass), as written there.
 		public const string ZipPassword = "ZIP_PASSWORD_PLACEHOLDER";
+		// Phrases of the course the client asks for (1680).
+		const int CoursePhrases = 1680;
 
 		public class Word
 		{
@@ -47,12 +49,21 @@ namespace GameServer
 		readonly Dictionary<string, List<int>> examRates = new Dictionary<string, List<int>>();
 		readonly Dictionary<string, byte[]> zipCache = new Dictionary<string, byte[]>();
 		HttpListener listener;
+		int dataWords;
 
 		// Loads the data folder and listens on 127.0.0.1:port (0 = a free port); returns the bound port.
 		public int Start(int port, string dataDir)
 		{
 			DataDir = dataDir;
 			Words = JsonSerializer.Deserialize<List<Word>>(File.ReadAllText(Path.Combine(dataDir, "words.json")), JsonOpts);
+			// The course has CoursePhrases phrases; past the data file its phrases repeat under their own numbers.
+			for (int n = (dataWords = Words.Count) + 1, count = Words.Count; n <= CoursePhrases; n++)
+			{
+				var w = Words[(n - 1) % count];
+				int level = (n - 1) / 10 + 1;
+				Words.Add(new Word { pkidx = n, idx = n, level = level, grade = (level - 1) / 5 + 1, word_en = w.word_en, word_jp = w.word_jp,
+					snd_en = string.Format("w{0:0000}_en.wav", n), snd_jp = string.Format("w{0:0000}_jp.wav", n), img_name = string.Format("w{0:0000}.png", n), speech_eng = w.speech_eng });
+			}
 			foreach (JsonObject a in JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "accounts.json"))).AsArray())
 			{
 				var id = (string)a["id"];
@@ -257,7 +268,7 @@ namespace GameServer
 					else if (form.TryGetValue("search_key", out var key))
 					{
 						key = key.Trim();
-						items = key == "" ? Enumerable.Empty<Word>() : Words.Where(w => w.word_en.Contains(key, StringComparison.OrdinalIgnoreCase) || w.word_jp.Contains(key, StringComparison.OrdinalIgnoreCase));
+						items = key == "" ? Enumerable.Empty<Word>() : Words.Take(dataWords).Where(w => w.word_en.Contains(key, StringComparison.OrdinalIgnoreCase) || w.word_jp.Contains(key, StringComparison.OrdinalIgnoreCase));
 					}
 					else
 					{

@@ -94,13 +94,7 @@ namespace UnityEngine
 			Time.fixedTime += step;
 			Time.unscaledDeltaTime = Time.Step;
 			Time.unscaledTime += Time.Step;
-			var all = SceneComponents().OfType<MonoBehaviour>().ToList();
-			foreach (var m in all)
-				if (!m.started && Running(m)) {
-					m.started = true;
-					if (Send(m, "Start") is IEnumerator routine)
-						m.StartCoroutine(routine);
-				}
+			var all = StartPending();
 			foreach (var message in new[] { "FixedUpdate", "Update" })
 				foreach (var m in all)
 					if (m.started && Running(m))
@@ -110,6 +104,20 @@ namespace UnityEngine
 				if (m.started && Running(m))
 					Send(m, "OnGUI");
 			DestroyQueued();
+		}
+
+		// Sends Start to the components that have not started yet, as Unity does before their first Update
+		// (and before the input of that frame); returns the scene's behaviours.
+		internal static List<MonoBehaviour> StartPending()
+		{
+			var all = SceneComponents().OfType<MonoBehaviour>().ToList();
+			foreach (var m in all)
+				if (!m.started && Running(m)) {
+					m.started = true;
+					if (Send(m, "Start") is IEnumerator routine)
+						m.StartCoroutine(routine);
+				}
+			return all;
 		}
 
 		static void DestroyQueued()

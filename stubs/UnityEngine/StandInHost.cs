@@ -153,6 +153,7 @@ namespace UnityEngine
 		// Runs an input callback as the event system does (an exception is logged), then one frame.
 		static void Deliver(Action action)
 		{
+			Engine.StartPending();
 			try {
 				action();
 			} catch (Exception e) {
