@@ -159,6 +159,8 @@ namespace UnityEngine
 					return new Vector3(at(0), at(1), at(2));
 				if (t == typeof(Color))
 					return new Color(at(0), at(1), at(2), n.Length > 3 ? n[3] : 1f);
+				if (t == typeof(Color32))
+					return new Color32((byte)at(0), (byte)at(1), (byte)at(2), n.Length > 3 ? (byte)n[3] : (byte)255);
 				var elem = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
 				var items = v.EnumerateArray().Select(x => Convert(x, elem)).ToList();
 				if (t.IsArray) {
