@@ -78,6 +78,7 @@ public class SpeedTrCtrl : UIFragmentContent {
 			seq_loader.push(new TrainingSequence("BrainResult", pr));
 		}
 
+		record.resetTempRecord();
 		seq_loader.startSequence();
 		btn.interactable = true;
 	}

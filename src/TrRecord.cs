@@ -79,6 +79,11 @@ public class TrRecord : ITrRecord
 		write(tempPath, list);
 	}
 
+	public void resetTempRecord()
+	{
+		temp.Clear();
+	}
+
 	public void applyTempRecord()
 	{
 		if (temp.Count == 0) return;
