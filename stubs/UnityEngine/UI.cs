@@ -41,18 +41,38 @@ namespace UnityEngine.UI
 	{
 		public class ToggleEvent : UnityEvent<bool> { }
 		bool m_IsOn;
+		ToggleGroup m_Group;
 		public ToggleEvent onValueChanged = new ToggleEvent();
 
-		// Setting a new value raises onValueChanged.
+		public ToggleGroup group {
+			get => m_Group;
+			set { m_Group?.toggles.Remove(this); m_Group = value; m_Group?.toggles.Add(this); }
+		}
+
+		// Setting a new value raises onValueChanged. In a group turning one on turns the others off, and
+		// without allowSwitchOff the one on stays on.
 		public bool isOn {
 			get => m_IsOn;
 			set {
-				if (m_IsOn == value)
+				if (m_IsOn == value || !value && m_Group && !m_Group.allowSwitchOff)
 					return;
 				m_IsOn = value;
+				if (value && m_Group)
+					foreach (var t in m_Group.toggles.ToArray())
+						if (t != this && t.m_IsOn) {
+							t.m_IsOn = false;
+							t.onValueChanged.Invoke(false);
+						}
 				onValueChanged.Invoke(value);
 			}
 		}
+	}
+
+	// Stand-in for uGUI's ToggleGroup: the toggles whose group it is.
+	public class ToggleGroup : UIBehaviour
+	{
+		public bool allowSwitchOff { get; set; }
+		internal System.Collections.Generic.List<Toggle> toggles = new System.Collections.Generic.List<Toggle>();
 	}
 
 	public class InputField : Selectable
