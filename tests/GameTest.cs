@@ -24,6 +24,8 @@ public abstract class GameTest : IDisposable
 		StandInHost.Platform = RuntimePlatform.WindowsPlayer;
 		StandInHost.Output = s => output.Add(s);
 		StandInHost.Reset();
+		// The records live as long as the process; each test reads its own data folder.
+		UserData.instance.trRecords = new TrRecords();
 		Program.buildScene();
 		StandInHost.Run(2f);
 	}

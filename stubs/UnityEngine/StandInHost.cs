@@ -190,6 +190,9 @@ namespace UnityEngine
 			var toggle = g.GetComponent<Toggle>();
 			if (toggle)
 				sb.Append(toggle.isOn ? " [toggle on]" : " [toggle off]");
+			var image = g.GetComponent<Image>();
+			if (image && image.sprite && !string.IsNullOrEmpty(image.sprite.name))
+				sb.Append(" Image: \"").Append(image.sprite.name).Append('"');
 			sb.Append('\n');
 			foreach (var child in g.children)
 				ShowObject(child, depth + 1, sb);
