@@ -24,7 +24,8 @@ public abstract class GameTest : IDisposable
 		StandInHost.Platform = RuntimePlatform.WindowsPlayer;
 		StandInHost.Output = s => output.Add(s);
 		StandInHost.Reset();
-		// The records live as long as the process; each test reads its own data folder.
+		// Settings and the records live as long as the process; each test reads its own data folder, as a fresh start.
+		typeof(Settings).GetField("__instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		UserData.instance.trRecords = new TrRecords();
 		Program.buildScene();
 		StandInHost.Run(2f);

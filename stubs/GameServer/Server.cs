@@ -37,10 +37,11 @@ namespace GameServer
 		static readonly byte[] SilentWav = MakeWav(), BlankPng = MakePng();
 
 		// Server state, readable by tests: accounts by id (the profile fields of the user node plus id/password),
-		// favourites (pkidx in order of adding) and the total records received, per account id.
+		// favourites (pkidx in order of adding) and the total records and game statuses received, per account id.
 		public readonly Dictionary<string, JsonObject> Accounts = new Dictionary<string, JsonObject>();
 		public readonly Dictionary<string, List<int>> Favorites = new Dictionary<string, List<int>>();
 		public readonly Dictionary<string, List<Dictionary<string, string>>> TotalRecords = new Dictionary<string, List<Dictionary<string, string>>>();
+		public readonly Dictionary<string, List<Dictionary<string, string>>> GameStatuses = new Dictionary<string, List<Dictionary<string, string>>>();
 		public List<Word> Words { get; private set; }
 		public string DataDir { get; private set; }
 		public int Port { get; private set; }
@@ -240,6 +241,7 @@ namespace GameServer
 				case "getuserinfo":
 					return UserNode(acc);
 				case "insertusergamestatus":
+					Of(GameStatuses, id).Add(form.Where(kv => !CommonFields.Contains(kv.Key)).ToDictionary(kv => kv.Key, kv => kv.Value));
 					foreach (var k in new[] { "level", "class", "phrase", "pattern", "correct_count", "memory_number_of_times" })
 						if (int.TryParse(Get(form, k), out var v)) acc[k] = v;
 					var total = Int(form, "exam_total_questions");

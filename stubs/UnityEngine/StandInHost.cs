@@ -87,7 +87,8 @@ namespace UnityEngine
 		// Clicks the Button (onClick) or Toggle (flips isOn) at path, then runs one frame.
 		public static bool Click(string path)
 		{
-			var g = Find(path);
+			// Otherwise the last button showing that text, for same-named buttons such as a list of choices.
+			var g = Find(path) ?? Engine.SceneObjects().LastOrDefault(x => x.GetComponent<Selectable>() && x.GetComponentInChildren<Text>()?.text == path);
 			var s = g ? g.GetComponents<Selectable>().FirstOrDefault(x => x is Button || x is Toggle) : null;
 			if (!s || !s.interactable || !s.enabled)
 				return false;
