@@ -11,8 +11,7 @@ public static class SoundConverter
 	{
 		if (clip == null || rate <= 0f)
 			return;
-		// The engine's AudioClip has no public way to resize a clip, so its private setter is used.
-		typeof(AudioClip).GetProperty("samples").SetValue(clip, (int)Math.Round(clip.samples / rate));
+		clip.samples = (int)Math.Round(clip.samples / rate);
 	}
 
 	// Deletes the converter's temporary files.

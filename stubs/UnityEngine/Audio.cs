@@ -2,13 +2,17 @@
 // AudioSource (plays nothing, but is "playing" for the clip's length in simulated time) and a Microphone
 // with one device that records silence.
 using System;
+using System.Runtime.CompilerServices;
 using System.Text;
+
+// SoundConverter's stand-in changes a clip's length in place.
+[assembly: InternalsVisibleTo("Plugins")]
 
 namespace UnityEngine
 {
 	public sealed class AudioClip : Object
 	{
-		public int samples { get; private set; }
+		public int samples { get; internal set; }
 		public int channels { get; private set; }
 		public int frequency { get; private set; }
 		public float length => frequency > 0 ? (float)samples / frequency : 0f;
