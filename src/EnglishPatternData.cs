@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
-using ICSharpCode.SharpZipLib.Zip;
 
 /// <summary>
-/// English pattern groups from the csv files in the pattern zip the login leaves in the data folder
-/// (p_csv001.zip basic, p_csv002.zip advanced). Each csv has a header line, then one item a line:
+/// English pattern groups from the csv in the pattern zip the login leaves in the data folder
+/// (p_csv001.zip basic, p_csv002.zip advanced). The csv has a header line, then one item a line:
 /// group_id,summary_jp,summary_eng,eng,jp,snd_eng,snd_jp,img (files in BASIC_DATA).
 /// </summary>
 public class EnglishPatternData
@@ -28,17 +27,19 @@ public class EnglishPatternData
 
 	public List<Group> groups = new List<Group>();
 
+	/// <summary>
+	/// Unzips the csv into BASIC_DATA, reads it, then deletes it, as SpeechPlayer reads prn_csv.
+	/// </summary>
 	public List<Group> loadAll(bool is_basic)
 	{
 		groups.Clear();
-		using (var zip = new ZipFile(Defines.Path.DOWNLOAD + (is_basic ? "p_csv001.zip" : "p_csv002.zip")))
+		string name = is_basic ? "p_csv001" : "p_csv002";
+		DownloadManager.unzip_withDefPass(Defines.Path.DOWNLOAD + name + ".zip", Defines.Path.BASIC_DATA);
+		using (var reader = File.OpenText(Defines.Path.BASIC_DATA + name + ".csv"))
 		{
-			zip.Password = "ZIP_PASSWORD_PLACEHOLDER";
-			foreach (ZipEntry entry in zip)
-			{
-				if (entry.IsFile) load(new StreamReader(zip.GetInputStream(entry)));
-			}
+			load(reader);
 		}
+		File.Delete(Defines.Path.BASIC_DATA + name + ".csv");
 		return groups;
 	}
 
