@@ -170,28 +170,17 @@ namespace GameServer
 			catch (Exception) { }
 		}
 
-		// Fields of an application/x-www-form-urlencoded or multipart/form-data body.
+		// Fields of an application/x-www-form-urlencoded body (what WWWForm posts).
 		static Dictionary<string, string> ReadForm(HttpListenerRequest req)
 		{
 			var form = new Dictionary<string, string>();
 			string body;
 			using (var r = new StreamReader(req.InputStream, Encoding.UTF8)) body = r.ReadToEnd();
-			var b = Regex.Match(req.ContentType ?? "", "boundary=\"?([^\";]+)");
-			if (b.Success)
+			foreach (var kv in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
 			{
-				foreach (var part in body.Split("--" + b.Groups[1].Value))
-				{
-					var i = part.IndexOf("\r\n\r\n");
-					var m = Regex.Match(part, "name=\"?([^\";\r\n]+)");
-					if (i >= 0 && m.Success && m.Index < i) form[m.Groups[1].Value] = part.Substring(i + 4).TrimEnd('\r', '\n');
-				}
+				var i = kv.IndexOf('=');
+				form[WebUtility.UrlDecode(i < 0 ? kv : kv.Substring(0, i))] = i < 0 ? "" : WebUtility.UrlDecode(kv.Substring(i + 1));
 			}
-			else
-				foreach (var kv in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
-				{
-					var i = kv.IndexOf('=');
-					form[WebUtility.UrlDecode(i < 0 ? kv : kv.Substring(0, i))] = i < 0 ? "" : WebUtility.UrlDecode(kv.Substring(i + 1));
-				}
 			return form;
 		}
 
@@ -201,6 +190,8 @@ namespace GameServer
 		static object Error(string reason) { return new { err_reason = reason }; }
 		static bool IsTrial(JsonObject a) { return (string)a["user_type"] == "trial"; }
 		static List<T> Of<T>(Dictionary<string, List<T>> d, string id) { return d.TryGetValue(id, out var l) ? l : d[id] = new List<T>(); }
+		// The form without the fields every call sends.
+		static Dictionary<string, string> Received(Dictionary<string, string> form) { return form.Where(kv => !CommonFields.Contains(kv.Key)).ToDictionary(kv => kv.Key, kv => kv.Value); }
 
 		// The account named by `account`; its password must match `pwd`, except for the trial account on plain calls
 		// (the trial edition sends "testtest" and no password).
@@ -241,7 +232,7 @@ namespace GameServer
 				case "getuserinfo":
 					return UserNode(acc);
 				case "insertusergamestatus":
-					Of(GameStatuses, id).Add(form.Where(kv => !CommonFields.Contains(kv.Key)).ToDictionary(kv => kv.Key, kv => kv.Value));
+					Of(GameStatuses, id).Add(Received(form));
 					foreach (var k in new[] { "level", "class", "phrase", "pattern", "correct_count", "memory_number_of_times" })
 						if (int.TryParse(Get(form, k), out var v)) acc[k] = v;
 					var total = Int(form, "exam_total_questions");
@@ -254,7 +245,7 @@ namespace GameServer
 					}
 					return UserNode(acc);
 				case "insertusertotalrecord":
-					Of(TotalRecords, id).Add(form.Where(kv => !CommonFields.Contains(kv.Key)).ToDictionary(kv => kv.Key, kv => kv.Value));
+					Of(TotalRecords, id).Add(Received(form));
 					acc["brain"] = Math.Max(1, (int)acc["brain"] + 1);
 					return new { result = 1 };
 				case "upgrade_member_new":
