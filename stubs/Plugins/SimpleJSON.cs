@@ -49,16 +49,6 @@ namespace SimpleJSON
 			}
 		}
 
-		public JSONNode this[int index]
-		{
-			get
-			{
-				if (element.ValueKind == JsonValueKind.Array && index >= 0 && index < element.GetArrayLength())
-					return Wrap(element[index]);
-				return new JSONNode();
-			}
-		}
-
 		// Strings as they are, numbers and literals as written; "" for objects, arrays and missing nodes.
 		public string Value
 		{
@@ -96,32 +86,8 @@ namespace SimpleJSON
 			}
 		}
 
-		public bool AsBool
-		{
-			get
-			{
-				string v = Value;
-				return v == "true" || (v != "false" && AsFloat != 0f);
-			}
-		}
-
 		// Anything that is not an array reads as an empty array.
 		public JSONArray AsArray { get { return this as JSONArray ?? new JSONArray(); } }
-
-		public int Count
-		{
-			get
-			{
-				if (element.ValueKind == JsonValueKind.Array) return element.GetArrayLength();
-				if (element.ValueKind == JsonValueKind.Object)
-				{
-					int n = 0;
-					foreach (var p in element.EnumerateObject()) n++;
-					return n;
-				}
-				return 0;
-			}
-		}
 
 		public override string ToString()
 		{
