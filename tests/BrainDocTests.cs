@@ -13,7 +13,6 @@ public class BrainDocTests : GameTest
 		.Skip(1).Select(l => l.Split(',')).ToDictionary(p => p[1], p => p[2]);
 	readonly HashSet<GameObject> pressed = new HashSet<GameObject>();
 
-	string text(string path) { return StandInHost.Find(path).GetComponent<Text>().text; }
 	string rank(int row) { var s = StandInHost.Find("TrRecord_BrainDoc/Row" + row + "/Rank").GetComponent<Image>().sprite; return s ? s.name : ""; }
 	string today { get { return StringsRes.format("FMT_YYYYMMDD", DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day); } }
 

@@ -58,10 +58,6 @@ public class EnglishTrainingTests : GameTest
 
 	static string step(int level) { return cell(StringsRes.format("FMT_STEP_X_V", level)); }
 
-	static string text(string path) { var g = StandInHost.Find(path); return g ? g.GetComponent<Text>().text : null; }
-
-	string message() { return text("MessagePopup/Message"); }
-
 	void noExceptions() { Assert.DoesNotContain(output, l => l.StartsWith("Exception")); }
 
 	int serverLevel { get { return (int)server.Accounts["member1"]["level"]; } }

@@ -56,6 +56,18 @@ public abstract class GameTest : IDisposable
 		return StandInHost.Find(path) != null;
 	}
 
+	// The text on the object at path (its own Text, else its first child's); null when it isn't shown.
+	protected static string text(string path)
+	{
+		var g = StandInHost.Find(path);
+		return g ? g.GetComponentInChildren<UnityEngine.UI.Text>().text : null;
+	}
+
+	protected static string message()
+	{
+		return text("MessagePopup/Message");
+	}
+
 	protected bool printed(string text)
 	{
 		return output.Exists(l => l.Contains(text));

@@ -7,7 +7,6 @@ using Xunit;
 
 public class SpeedTrainingTests : GameTest
 {
-	string text(string path) { return StandInHost.Find(path).GetComponent<Text>().text; }
 	string[] recordLines(string name) { var f = Path.Combine(dataPath, "record_" + name + ".txt"); return File.Exists(f) ? File.ReadAllLines(f) : new string[0]; }
 
 	void until(string path, float seconds = 120) { Assert.True(StandInHost.RunUntil(() => shown(path), seconds), "never shown: " + path + "\n" + StandInHost.Show()); }

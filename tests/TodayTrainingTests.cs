@@ -7,9 +7,7 @@ using Xunit;
 
 public class TodayTrainingTests : GameTest
 {
-	string text(string path) { return StandInHost.Find(path).GetComponentInChildren<Text>().text; }
 	bool popup() { return shown("MessagePopup(Clone)/Message"); }
-	string message() { return text("MessagePopup(Clone)/Message"); }
 
 	void until(Func<bool> condition, string what, float seconds = 60f)
 	{

@@ -5,7 +5,6 @@ using Xunit;
 
 public class TopMenuTests : GameTest
 {
-	string text(string path) { return StandInHost.Find(path).GetComponent<Text>().text; }
 	Sprite sprite(string path) { return StandInHost.Find(path).GetComponent<Image>().sprite; }
 	Sprite basic(string file) { return SpriteLoader.loadOrFindSprite(Defines.Path.BASIC_DATA + file); }
 	string file(string path) { return Path.Combine(dataPath, path); }
