@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The rank-up exam cell after steps 5*page+1..5*page+5: its exam leads to rank page+2. Passed once
-/// the user holds that rank, open at the rank below it, locked otherwise.
+/// The rank-up exam cell after steps 5*page+1..5*page+5, the levels of rank page+2: its exam leads to
+/// rank page+3. Passed once the user holds that rank, open at the rank below it, locked otherwise.
 /// </summary>
 [RequireComponent(typeof(Button))]
 public class RankUpTestButton : MonoBehaviour
@@ -13,7 +13,7 @@ public class RankUpTestButton : MonoBehaviour
 	public Text label;
 	public Image clearMarker;
 
-	int targetRank { get { return page + 2; } }
+	int targetRank { get { return page + 3; } }
 
 	void Awake()
 	{

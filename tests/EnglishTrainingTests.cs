@@ -127,7 +127,13 @@ public class EnglishTrainingTests : GameTest
 		goHome();
 		Assert.Equal(12, UserData.instance.level);
 		Assert.Equal(12, serverLevel);
+		// The list opens around step 12; dragged one cell back, it shows the rank-4 exam, on the levels of
+		// rank 3, between steps 10 and 11, and the next exam locked.
+		Object.FindObjectOfType<ItemControllerLimited_Plays>().SetCenterItem(13);
 		var exam = cell(UserData.instance.getUserRankName(4));
+		Assert.Equal(StandInHost.Find(cell(StringsRes.format("FMT_STEP_REPEAT_X_V", 11))).GetComponent<PlaysLvSelector>().itemIdx - 1, StandInHost.Find(exam).GetComponent<RankUpTestButton>().itemIdx);
+		var next = cell(UserData.instance.getUserRankName(5));
+		Assert.False(StandInHost.Find(next).GetComponent<Button>().interactable);
 		click(exam);
 		click("RankTestStartUI/BtnStart");
 		Assert.Equal(Enumerable.Range(51, 50), answerTests(true).Select(q => q.id).OrderBy(i => i));
@@ -138,6 +144,7 @@ public class EnglishTrainingTests : GameTest
 		Assert.False(shown("RankTestStartUI"));
 		Assert.False(StandInHost.Find(exam).GetComponent<Button>().interactable);
 		Assert.True(StandInHost.Find(exam + "/Clear").GetComponent<Image>().enabled);
+		Assert.True(StandInHost.Find(next).GetComponent<Button>().interactable);
 		noExceptions();
 	}
 
@@ -215,7 +222,7 @@ public class EnglishTrainingTests : GameTest
 	[Fact]
 	public void LaterRankUpExamsAreLockedAndOneAboveTheUsersLevelIsRefused()
 	{
-		login("member2", "pass2345");
+		login("member3", "pass4567");
 		click("BottomMenu/BtnEnglish");
 		click("EnglishTraining/BtnRankUpTest");
 		StandInHost.Key(KeyCode.RightArrow);
@@ -223,12 +230,12 @@ public class EnglishTrainingTests : GameTest
 		Assert.NotEmpty(exams);
 		Assert.All(exams, b => Assert.False(b.GetComponent<Button>().interactable || b.clearMarker.enabled));
 		StandInHost.Key(KeyCode.LeftArrow);
-		click(cell(UserData.instance.getUserRankName(2)));
+		click(cell(UserData.instance.getUserRankName(3)));
 		click("RankTestStartUI/BtnStart");
-		Assert.Equal(StringsRes.format("FMT_RANK_UP_UNDER_LV", 5), message());
+		Assert.Equal(StringsRes.format("FMT_RANK_UP_UNDER_LV", 6), message());
 		StandInHost.Run(1f);
 		Assert.False(shown("WaitDlg") || shown("EnglishTest"));
-		Assert.Equal(1, UserData.instance.rank);
+		Assert.Equal(2, UserData.instance.rank);
 	}
 
 	[Fact]

@@ -193,7 +193,7 @@ public class TopMenuTests : GameTest
 		click("BtnRanking");
 		click("BtnHelp");
 		click("BtnEvent");
-		Assert.True(printed("OpenURL: " + Defines.RANKING_URL + "?course=1680&name=" + WWW.EscapeURL("たろう") + "&rank=1&total=3"));
+		Assert.True(printed("OpenURL: " + Defines.RANKING_URL + "?course=1680&name=" + WWW.EscapeURL("たろう") + "&rank=1&total=4"));
 		Assert.True(printed("OpenURL: " + Defines.HELP_URL));
 		Assert.Contains(StringsRes.get("MSG_NO_EVENT"), StandInHost.Show());
 	}
