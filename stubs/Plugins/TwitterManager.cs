@@ -1,10 +1,8 @@
+// Stand-in for the Twitter sign-in and posting service, which is not here: the request token is made
+// up and authorised without asking anyone, the token is kept in PlayerPrefs, and a tweet is only logged.
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Wrapper around the Twitter plug-in. Plain: there is no authorisation page and nothing is posted;
-/// the authorised token is kept in PlayerPrefs and a tweet is only logged.
-/// </summary>
 public class TwitterManager : MonoBehaviour
 {
 	const string PREF_TOKEN = "twitter_access_token";
