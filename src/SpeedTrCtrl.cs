@@ -66,6 +66,7 @@ public class SpeedTrCtrl : UIFragmentContent {
 		foreach(string name in new string[]{"EyeMuscleTr", "ViewExpansionTr", "FixedReadingTr", "SpeedRememberTr"}){
 			BundleParams pr = new BundleParams();
 			pr.put(BundleParams.Params.RECORD, record);
+			pr.put(BundleParams.Params.CANCEL_MSG, StringsRes.get("TXT_CANCEL_TR"));
 			// Only the reading drills read LONG_VER.
 			if(long_ver && (name == "FixedReadingTr" || name == "SpeedRememberTr")) pr.put(BundleParams.Params.LONG_VER, true);
 			seq_loader.push(new TrainingSequence(name, pr));

@@ -75,13 +75,21 @@ public class SpeedTrainingTests : GameTest
 	}
 
 	[Fact]
-	public void CancellingADrillEndsTheRunAppliesNothingAndRestartsTheBgm()
+	public void ClosingADrillAsksFirstAndOnOkEndsTheRunAppliesNothingAndRestartsTheBgm()
 	{
 		startRun("Btn3min");
 		until("SpeedRememberTr/GuidePopup/group1/BtnOk");
 		click("SpeedRememberTr/GuidePopup/group1/BtnOk");
 		StandInHost.Run(3f);
 		click("SpeedRememberTr/BtnClose");
+		Assert.Equal(StringsRes.get("TXT_CANCEL_TR"), message());
+		Assert.Equal(0f, Time.timeScale);
+		click("MessagePopup/group2/BtnCancel");
+		StandInHost.Run(2f);
+		Assert.True(shown("SpeedRememberTr"));
+		Assert.Equal(1f, Time.timeScale);
+		click("SpeedRememberTr/BtnClose");
+		click("MessagePopup/group2/BtnOk");
 		StandInHost.Run(2f);
 		Assert.False(shown("SpeedRememberTr"));
 		Assert.False(shown("BrainResult"));
