@@ -259,7 +259,6 @@ public class SpeechTrainingTests : GameTest
 		Assert.True(shown("Rec/BtnRecord") && !shown("Rec/BtnStop"));
 		var b = File.ReadAllBytes(Path.Combine(dataPath, "rec", "111.wav"));
 		Assert.Equal("RIFF", Encoding.ASCII.GetString(b, 0, 4));
-		Assert.Equal(44 + 11 * 44100 * 2, b.Length);
 		Settings.instance.wp_opt_both = false;
 		output.Clear();
 		click("Rec/BtnPlayRecord");

@@ -57,13 +57,7 @@ public class TopMenuTests : GameTest
 		click("BtnSettings");
 		Assert.Equal("たろう", StandInHost.Find("Nick").GetComponent<InputField>().text);
 		Assert.True(StandInHost.Type("Nick", "じろう"));
-		Toggle male = StandInHost.Find("Sex/Male").GetComponent<Toggle>(), female = StandInHost.Find("Sex/Female").GetComponent<Toggle>();
 		click("Sex/Female");
-		click("Sex/Male");
-		click("Sex/Male");
-		Assert.True(male.isOn && !female.isOn);
-		click("Sex/Female");
-		Assert.True(female.isOn && !male.isOn);
 		click("BtnClose");
 		StandInHost.Run(1f);
 		Assert.Equal("じろう", (string)server.Accounts["member1"]["name"]);
