@@ -13,10 +13,9 @@ public class App_SmartEnglish : AppBuildInfo
 	public override string getHomeUrl ()	{ return DOMAIN + "/member/"; }
 	public override string getRankingUrl()	{ return DOMAIN + "/ranking"; }
 	/// <summary>
-	/// Registration goes to the bare host over http, not under DOMAIN, so it ignores the base
-	/// signin path.
+	/// Registration goes to the bare host, not under DOMAIN, so it ignores the base signin path.
 	/// </summary>
-	public override string getRegisterUrl()	{ return "http://user.learning-service.example/"; }
+	public override string getRegisterUrl()	{ return "https://user.learning-service.example/"; }
 	public override string getFindPassUrl()	{ return getHomeUrl () + "support/"; }
     public override int getMaxPhraseCount() { return 1680; }
     public override int getMaxChrRank() { return 36; }

@@ -23,5 +23,5 @@ public class App_SmartEnglishTrial : App_SmartEnglish
 	public override string getPackageIdForAndroid()				{	return "com.install.english.smartenglish";	}
 	public override string getApkName()							{	return "Smart-English-Trial.apk";	}
 	public override string getPackageIdForIOS()					{	return "com.install-english.smartenglish";	}
-	public override string getHelpUrl()		{ return "http://step.english-blog.example/articles/kr4_1_a"; }
+	public override string getHelpUrl()		{ return "http://step.english-blog.example/articles/kr4_1_a/"; }
 }

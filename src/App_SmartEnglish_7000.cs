@@ -24,7 +24,7 @@ public class App_SmartEnglish_7000 : AppBuildInfo
     public override string getDownloadBaseUrl() { return "https://user.learning-service.example/smart-english/i?f=/"; }
     public override string getHomeUrl()		{ return getDomain () + "/member/"; }
 	public override string getRankingUrl()	{ return getDomain () + "/ranking"; }
-	public override string getRegisterUrl()	{ return "http://user.learning-service.example/"; }
+	public override string getRegisterUrl()	{ return "https://user.learning-service.example/"; }
 	/// <summary>
 	/// Calls the virtual getHomeUrl, so in the beta build this resolves to the beta member page.
 	/// </summary>

@@ -56,6 +56,7 @@ public class LoginTests : GameTest
 		click("BtnFindPass");
 		Assert.True(printed("OpenURL: " + Defines.REGISTER_URL));
 		Assert.True(printed("OpenURL: " + Defines.FIND_PASS_URL));
+		Assert.StartsWith("https://", Defines.REGISTER_URL);
 		click("BtnQuit");
 		Assert.False(StandInHost.QuitRequested);
 		click("group2/BtnOk");
