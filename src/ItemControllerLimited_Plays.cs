@@ -97,7 +97,7 @@ public class ItemControllerLimited_Plays : UIBehaviour, IInfiniteScrollSetup
 	}
 
 
-	void OnGUI()
+	void Update()
 	{
 		// Arrow-key paging only in standalone desktop players.
 		if(Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.WindowsPlayer)
