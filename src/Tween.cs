@@ -132,18 +132,18 @@ public class TweenPosFrom : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// This targets toPos, the same as startTween, so it never moves the object back to moveFrom.
+	/// Slides the object back out to moveFrom.
 	/// </summary>
 	public void returnTween(System.Action onTweeenComplete = null) {
 		if (global_move) {
-			LeanTween.move(gameObject, toPos, time).setOnComplete (() => {
+			LeanTween.move(gameObject, moveFrom, time).setOnComplete (() => {
 				if (onTweeenComplete != null) 
 				{
 					onTweeenComplete ();
 				}
 			});
 		} else {
-			LeanTween.moveLocal(gameObject, toPos, time).setOnComplete (() => {
+			LeanTween.moveLocal(gameObject, moveFrom, time).setOnComplete (() => {
 				if (onTweeenComplete != null) 
 				{
 					onTweeenComplete ();
