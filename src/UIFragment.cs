@@ -40,7 +40,7 @@ public class UIFragment : MonoBehaviour {
 	public void changeTo(UIFragmentContent content, Vector2 localPostion) {
 		content.transform.SetParent (this.transform);
 		content.transform.localPosition = localPostion;
-		content.transform.localScale = Vector2.one;
+		content.transform.localScale = Vector3.one;
 		this.changeContent (content);
 	}
 

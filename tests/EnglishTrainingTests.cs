@@ -94,6 +94,7 @@ public class EnglishTrainingTests : GameTest
 	{
 		login();
 		click("BottomMenu/BtnEnglish");
+		Assert.Equal(Vector3.one, Object.FindObjectOfType<EnglishTrCtrl>().transform.localScale);
 		click("EnglishTraining/BtnPlays");
 		click("SystemMenu/BtnSetting");
 		foreach (var b in new[] { "PlayType/ENG", "PlayRate/Rate0.5", "PlayCount/Count2", "PopupEngTrSetting/BtnClose" })

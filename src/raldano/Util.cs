@@ -91,12 +91,12 @@ namespace raldano {
 			}
 			var res = GameObject.Instantiate (prefab) as GameObject;
 			res.transform.SetParent (App.instance.getUIRoot().transform);
-			res.transform.localScale = new Vector2(1.0f, 1.0f);
+			res.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 			return res;
 		}
 		
 		public static GameObject loadPrefab(string prefab_res, Transform parent, Vector2 localPosition, bool set_active = true) {
-			var res = loadPrefab (prefab_res, parent);
+			var res = loadPrefab (prefab_res, parent, set_active);
 			res.transform.localPosition = localPosition;
 			if (set_active)
 				res.SetActive (set_active);
@@ -108,7 +108,7 @@ namespace raldano {
 			// Instantiating with a parent happens before the scale reset, so the instance keeps
 			// parent-relative position but gets unit scale.
 			var result = GameObject.Instantiate (prefab, parent) as GameObject;
-			result.transform.localScale = new Vector2(1.0f, 1.0f);
+			result.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 			if (set_active) {
 				result.SetActive(set_active);
 			}
@@ -134,7 +134,7 @@ namespace raldano {
 			img.transform.SetParent(App.instance.getUIRoot().transform);
 			// The image is scaled by the screen size in pixels rather than sized through its rect,
 			// so a default 100x100 rect covers far more than the screen.
-			img.transform.localScale = new Vector2(Screen.width, Screen.height);
+			img.transform.localScale = new Vector3(Screen.width, Screen.height, 1.0f);
 			fadeObj_list.Insert (0, o);
 
 			return o;
@@ -163,7 +163,8 @@ namespace raldano {
 			// The WWW is disposed after the sprite is created, so the caller must not use it
 			// afterwards.
 			using (from) {
-				return Sprite.Create(from.texture, new Rect(0, 0, from.texture.width, from.texture.height), new Vector2(0.5f, 0.5f));
+				var texture = from.texture;
+				return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 			}
 		}
 
