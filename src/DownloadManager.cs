@@ -109,18 +109,20 @@ public class DownloadManager : MonoBehaviour
         {
             Debug.Log("down path: " + downPath);
         }
-        // A failed write is only logged and onResult still runs; the caller must check the file
-        // itself.
+        // A failed write is logged and leaves no file, and onResult still runs; the caller must
+        // check the file itself.
         try
         {
-            var stream = File.Create(downPath);
-            var writer = new BinaryWriter(stream);
-            writer.Write(www.bytes);
-            writer.Close();
+            using (var stream = File.Create(downPath))
+            using (var writer = new BinaryWriter(stream))
+            {
+                writer.Write(www.bytes);
+            }
         }
         catch (System.Exception e)
         {
             Debug.Log(e);
+            if (File.Exists(downPath)) File.Delete(downPath);
         }
         if (onResult != null) onResult();
     }
@@ -521,7 +523,7 @@ public class DownloadManager : MonoBehaviour
             {
                 var out_name2 = Path.GetFileName("/" + file);
                 var out_path2 = Defines.Path.DOWNLOAD + out_name2;
-                is_valid_zip = checkValidZip(out_path2);
+                is_valid_zip = File.Exists(out_path2) && checkValidZip(out_path2);
 
                 if ((! is_valid_zip) && onError != null)
                 {

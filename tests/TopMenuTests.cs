@@ -150,6 +150,18 @@ public class TopMenuTests : GameTest
 	}
 
 	[Fact]
+	public void RedownloadThatCannotBeSavedShowsTheError()
+	{
+		login();
+		File.Delete(file("p_csv001.zip"));
+		Directory.CreateDirectory(file("p_csv001.zip"));
+		openSettingsAndConfirm("BtnRefreshPatterns");
+		StandInHost.Run(5f);
+		Assert.Equal(StringsRes.get("ERR_DOWNLOAD"), message());
+		Assert.False(shown("DownloadPopup"));
+	}
+
+	[Fact]
 	public void DownloadAllCancelsAndResumesAfterTheLastFinishedRank()
 	{
 		login();
