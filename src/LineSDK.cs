@@ -5,8 +5,8 @@ public class LineSDK
 {
     public static void sendMessage(string message)
     {
-        // Escaping keeps spaces and non-ASCII text valid inside the URL.
-        message = Uri.EscapeUriString(message);
+        // Escaping keeps spaces, reserved characters and non-ASCII text valid inside the URL.
+        message = Uri.EscapeDataString(message);
         var url = "line://msg/text/" + message;
         // Other platforms do nothing.
         if (Application.platform == RuntimePlatform.Android)

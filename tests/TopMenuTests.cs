@@ -226,6 +226,9 @@ public class TopMenuTests : GameTest
 		StandInHost.Run(1f);
 		Assert.False(shown("InvitePopup"));
 		Assert.False(raldano.Util.is_fadeout());
+		StandInHost.Platform = RuntimePlatform.Android;
+		LineSDK.sendMessage(message);
+		Assert.Contains(output, l => l.StartsWith("Intent: line://msg/text/") && l.Contains("invite%3Ffrom%3Dmember1"));
 	}
 
 	[Fact]
