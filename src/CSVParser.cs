@@ -66,6 +66,13 @@ public class CSVParser
 				++line_idx;
 				continue;
 			}
+			// An odd number of quotes leaves a quoted field open: it goes on in the next line.
+			while (line.Split('"').Length % 2 == 0) {
+				string next = r.ReadLine();
+				if (next == null)
+					break;
+				line = line + "\n" + next;
+			}
 
 			// NOTE : Event : OnReadLine
 			if (onLine != null)
@@ -78,7 +85,7 @@ public class CSVParser
 			string last_col = string.Empty;
 			foreach(var l in lines) 
 			{
-				if (max_cols > 0 && col_idx > max_cols)
+				if (max_cols > 0 && col_idx >= max_cols)
 					break;
 				// NOTE : "" 에 대한 파싱
 				if (is_read_quotation) {
