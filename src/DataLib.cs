@@ -30,7 +30,8 @@ public class DataLib
 
 	public static double parseToDouble(string src, double defVal=0.0f)
 	{
-		return string.IsNullOrEmpty(src) ? defVal : double.Parse(src);
+		double outVal;
+		return string.IsNullOrEmpty(src) || !double.TryParse(src, out outVal) ? defVal : outVal;
 	}
 
 	public static string arrayToString(IEnumerable<int> arrs)
@@ -50,7 +51,7 @@ public class DataLib
 
 	public static bool isValidEmail(string email)
 	{
-		if (System.Text.RegularExpressions.Regex.IsMatch(email, @"(\w+\.)*\w+@(\w+\.)+[A-Za-z]+"))
+		if (System.Text.RegularExpressions.Regex.IsMatch(email, @"^(\w+\.)*\w+@(\w+\.)+[A-Za-z]+$"))
 			return true;
 		return false;
 	}

@@ -56,7 +56,7 @@ public class Gauge : MonoBehaviour {
 			// Rounds half up, so 0.125 shows as 13%; the text itself is not clamped and may go
 			// above 100 or below 0.
 			if(apply_round)
-				percent = ((int)(percent+0.5f));
+				percent = (float)System.Math.Floor(percent+0.5f);
 			// 毎回確認して、今のAmountに応じて文字列を変化させます
 			txtProgress.text = string.Format("{0}%", percent);
 		}
