@@ -735,8 +735,7 @@ public class InstallWords : TrainingCtrlBase {
 
 	// #1897 : toggle favorite flag of current word
 	public void toggleFav(Button btn) {
-		// The button stays disabled until the server answers. Cancelling the prompt does not
-		// re-enable it.
+		// The button stays disabled until the server answers, or until the prompt is cancelled.
 		btn.interactable = false;
 		var from = this.examples[this.play_word_idx];
 		var added = this.favData.contains(from.pkidx);
@@ -775,7 +774,7 @@ public class InstallWords : TrainingCtrlBase {
 					} );
 				}
 			})
-			.setCancelButton(() => {})
+			.setCancelButton(() => { btn.interactable = true; })
 			.popup();
 	}
 

@@ -162,6 +162,10 @@ public class EnglishTrainingTests : GameTest
 		click("FavoriteListDlg/List/Content/FavoriteListItem");
 		drive(() => shown("InstallWords"));
 		Assert.StartsWith(last + "\n", text("InstallWords/Board/Word"));
+		click("BtnFav");
+		click("MessagePopup/group2/BtnCancel");
+		Assert.True(StandInHost.Find("BtnFav").GetComponent<Button>().interactable);
+		Assert.Equal(3, favs.Count);
 		var toggle = new Action(() => { click("BtnFav"); click("MessagePopup/group2/BtnOk"); StandInHost.Run(1f); });
 		toggle();
 		Assert.Equal(2, favs.Count);
