@@ -428,7 +428,7 @@ public class InstallWords : TrainingCtrlBase {
 		AudioClip audio_clip = null;
 		AudioSource output = this.audioSrc;
 
-		if (level > 0) {
+		if (level > 0 || fromRecord) {
 			var path = string.Empty;
 			// For a recording, snd_name is already a full path, and the sound plays through the
 			// separate record speaker.
