@@ -207,9 +207,9 @@ public class InstallWords : TrainingCtrlBase {
 		mainBoard.gameObject.SetActive(true);
 
 		PlayGuideSpeech.stopAllSpeech();
-		// START_FROM is 1-based and the index is kept one before it, because moveNextWord
-		// pre-increments before showing. A START_FROM of 1 gives -1, so the first word shown is
-		// index 0.
+		// START_FROM is 0-based (the favourite list's row index) and the index is kept one before
+		// it, because moveNextWord pre-increments before showing. A START_FROM of 0 gives -1, so
+		// the first word shown is index 0.
 		play_word_idx = bundle.get(BundleParams.Params.START_FROM, 0) - 1;
 
 		if (is_PRONUNCIATION_MODE) {
