@@ -305,9 +305,8 @@ public class InstallWords : TrainingCtrlBase {
 			// #1966 : 速度変更ボタンが一番遅いときのみ、可能にする
 			// #1966 : パターン学習では有効にしない
 			if (!is_PRONUNCIATION_MODE && !UserData.instance.is_trial && !is_pattern_mode) {
-				// The batch favourite button is shown only on the slowest pass, where the rate is
-				// below 1.1.
-				this.btnAddFav_Batch.gameObject.SetActive(play_rate < 1.1f);
+				// The batch favourite button is shown only on the slowest pass.
+				this.btnAddFav_Batch.gameObject.SetActive(play_rate == spd_rate_list[2]);
 				refreshFavoriteBtn(word);
 			} else {
 				this.btnAddFav_Batch.gameObject.SetActive(false);
