@@ -632,6 +632,7 @@ public class InstallWords : TrainingCtrlBase {
 			}
 			catch (Exception e) {
 				Debug.Log (e);
+				MessagePopup.popup(StringsRes.get("ERR_RECORD"));
 			} finally {
 				try {
 					wait_dlg.hide();
