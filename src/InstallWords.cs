@@ -266,12 +266,16 @@ public class InstallWords : TrainingCtrlBase {
 		releaseSounds ();
 
 		// Batch favourites are only sent once every loop has finished. The next sequence starts
-		// after the server replies, whatever the result.
+		// after the server replies, once a failure has been shown.
 		if (this.addFavIdxs.Count > 0) {
 			var wait_dlg = WaitDlg.popup();
 			GameServerApi.getInstance().addFavorite (this.addFavIdxs, (www) => {
 				wait_dlg.hide();
-				moveNextSequence ();
+				if (new GameServerApi.Result(www).is_success) {
+					moveNextSequence ();
+				} else {
+					MessagePopup.popup(StringsRes.get("ERR_NET"), moveNextSequence);
+				}
 			});
 		} else {
 			moveNextSequence ();
@@ -767,6 +771,7 @@ public class InstallWords : TrainingCtrlBase {
 							this.favData.remove(from.pkidx);
 						} else {
 							// #1452 失敗の時はもう一度トライさせる
+							MessagePopup.popup(result.message);
 						}
 						btn.interactable = true;
 						refreshFavoriteBtn(this.play_word_idx);
