@@ -186,8 +186,8 @@ public class EngPatternsCtrl : UIFragmentContent {
 
 	void resumeBgm(){
 		AppEvent.playBGM ();
-		// The guide restarts only when this flag is false.
-		if(!Settings.instance.isGuideSoundEnabled){
+		// The guide restarts only when guide sound is enabled.
+		if(Settings.instance.isGuideSoundEnabled){
 			guidePlayer.startGuide();
 		}
 	}

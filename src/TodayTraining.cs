@@ -81,12 +81,12 @@ public class TodayTraining : UIFragmentContent
 
     /// <summary>
     /// Cancelling restarts the BGM, and the guide is restarted only when the guide-sound setting is
-    /// off.
+    /// on.
     /// </summary>
     private void onTrainingCanceled()
     {
         AppEvent.playBGM();
-        if (!Settings.instance.isGuideSoundEnabled)
+        if (Settings.instance.isGuideSoundEnabled)
         {
             var guide = GetComponent<PlayGuideSpeech>();
             if (guide)

@@ -293,9 +293,9 @@ public class EngPatternListItem : MonoBehaviour
     private void resumeBgm()
     {
         AppEvent.playBGM();
-        // The guide is restarted through the controller only when guide sound is disabled in
+        // The guide is restarted through the controller only when guide sound is enabled in
         // settings.
-        if (!Settings.instance.isGuideSoundEnabled)
+        if (Settings.instance.isGuideSoundEnabled)
         {
             EngPatternsCtrl ctrl = FindObjectOfType<EngPatternsCtrl>();
             if (ctrl)

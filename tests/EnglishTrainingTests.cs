@@ -205,7 +205,9 @@ public class EnglishTrainingTests : GameTest
 		Assert.Equal(StringsRes.get("TXT_NOT_STUDY"), text(row + "/Count"));
 		click(row);
 		drive(() => shown("InstallWords"));
+		var played = output.Count;
 		drive(() => !shown("InstallWords"));
+		Assert.Contains("Sound: blank", output.Skip(played));
 		Assert.Equal(StringsRes.format("FMT_N_COUNT", 1), text(row + "/Count"));
 		Assert.Equal(1, new PatternRecord("pattern").getCount(int.Parse(text(row + "/Id"))));
 		click("EngTr_Patterns/Tabs/Advanced");
@@ -219,8 +221,10 @@ public class EnglishTrainingTests : GameTest
 		var range = new EnglishPatternData().loadAll(true).Skip(5).Take(5).SelectMany(g => g.items).Select(i => i.eng);
 		Assert.Subset(new HashSet<string>(range), new HashSet<string>(answerTests(true).Select(q => q.correct)));
 		Assert.True(shown("TrainingResult/Clear"));
+		played = output.Count;
 		goHome();
 		Assert.True(shown("Pattern_Scroll_View"));
+		Assert.Contains("Sound: blank", output.Skip(played));
 		noExceptions();
 	}
 
