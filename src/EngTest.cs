@@ -240,6 +240,7 @@ public class EngTest : TrainingCtrlBase
 		start_time = Time.fixedTime;
 		q_cnt = 0;
 		correct_cnt = 0;
+		is_level_up = false;
 		
 		prev_rank = UserData.instance.rank;
 

@@ -547,8 +547,8 @@ public class EngSpkTest : TrainingCtrlBase
         result.isLevelUp = is_level_up;
         result.level = loaded_level;
         result.isTodayTr = true;
-        // Retry restarts from the first question with counters reset, but is_level_up and any
-        // level already raised are kept.
+        // Retry restarts from the first question with counters and is_level_up reset; a level
+        // already raised is kept.
         result.onRetryClick = () =>
         {
             restart(false);
@@ -588,6 +588,7 @@ public class EngSpkTest : TrainingCtrlBase
         i_q = testSource.q_list.GetEnumerator();
         correct_cnt = 0;
         q_progress = 0;
+        is_level_up = false;
         showNextQ();
     }
 
