@@ -266,6 +266,7 @@ public class EngTest : TrainingCtrlBase
 			// A wrong-only retry enumerates wrong_q_list, but the progress label and score still
 			// divide by testDB.q_list.Count.
 			i_q = (wrong_only ? wrong_q_list : testDB.q_list).GetEnumerator();
+			wrong_q_list = new List<EngTestData.Q>();
 			startTraining();
 			now_checking = false;
 		}	
@@ -330,7 +331,7 @@ public class EngTest : TrainingCtrlBase
 			}
 
 			// Missed and timed-out questions are collected for the wrong-only retry and for the
-			// review sequence; the list is never cleared, so repeated rounds keep adding to it.
+			// review sequence; each retry starts a new list, so it holds the last round's misses.
 			wrong_q_list.Add(i_q.Current);
 		}
 
