@@ -14,6 +14,7 @@ public class FlashBackTraining : TrainingCtrlBase {
 
 	//==============================
 	private bool is_paused;
+	private bool is_canceling;
 
 	private void Start() {
 		loaded_lv = bundle.get(BundleParams.Params.LV, 1);
@@ -109,7 +110,8 @@ public class FlashBackTraining : TrainingCtrlBase {
 		App.clearUnused();
 	}
 	/// <summary>
-	/// Backgrounding the app pauses the run just as cancelTraining does.
+	/// Backgrounding the app pauses the run just as cancelTraining does; coming back resumes it
+	/// unless the cancel prompt is still open.
 	/// </summary>
 	private void OnApplicationPause(bool pauseStatus) {
 		if (pauseStatus) {
@@ -117,17 +119,17 @@ public class FlashBackTraining : TrainingCtrlBase {
 			is_paused = true;
 		} else {
 			Debug.Log("** App: onResume");
-			is_paused = false;
+			is_paused = is_canceling;
 		}
 	}
 
 	//==============================
 	override public void cancelTraining() {
-		is_paused = true;
+		is_paused = is_canceling = true;
 		base.cancelTraining();
 	}
 
 	override protected void resumeTraining() {
-		is_paused = false;
+		is_paused = is_canceling = false;
 	}
 }
