@@ -132,6 +132,9 @@ public class TestRememberWords : MonoBehaviour
 
     public void onBtnClick(Button btn)
     {
+        // Taps after the end (time out or ten taps) count for nothing.
+        if (!started) return;
+
         // Each button counts once, so duplicate taps cannot inflate the score.
         btn.interactable = false;
         string click_word = btn.GetComponentInChildren<Text>().text;

@@ -53,11 +53,15 @@ public class BrainDocTests : GameTest
 		ok();
 	}
 
-	// A whole check-up: one tap in the recall test then its 30 s run out, the three English tests, the BRAIN tab.
+	// A whole check-up: one tap in the recall test then its 30 s run out (later taps on the target words count for nothing), the three English tests, the BRAIN tab.
 	void checkUp(bool? right)
 	{
 		startCheckUp();
 		click("Choices/BtnSample");
+		Assert.True(StandInHost.RunUntil(() => message() == StringsRes.get("TXT_GUIDE_NEXT_TO_ENG"), 40));
+		string found = text("Test/CorrectCnt");
+		foreach (var w in new[] { "apple", "bird", "chair", "dog", "egg", "flower", "guitar", "house", "island", "juice" }) StandInHost.Click(w);
+		Assert.Equal(found, text("Test/CorrectCnt"));
 		ok();
 		ok();
 		for (int lv = 1; lv <= 3; lv++) englishTest(right);
