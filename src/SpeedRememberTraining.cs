@@ -145,7 +145,7 @@ public class SpeedRememberTraining : TrainingCtrlBase
 
 		// Splitting on single spaces keeps punctuation attached to the words.
 		IEnumerator it = words.GetEnumerator ();
-		int i = 1;
+		int i = 0;
 		// fixedTime does not advance while timeScale is 0, so a cancel popup freezes the step
 		// clock.
 		float start_time = Time.fixedTime;
@@ -166,14 +166,14 @@ public class SpeedRememberTraining : TrainingCtrlBase
 				it.MoveNext ();
 			}
 
-			txtContent.text += it.Current + " ";
-
-			// Clears the line after every 7th word; i starts at 1 so the first clear happens after
-			// word 7.
+			// Lines of 7 words: the line is cleared before words 1, 8, 15, ..., so the 7th word stays
+			// shown until the next word starts a new line.
 			if (i++ % WORDS_PER_LINE == 0)
 			{
                 txtContent.text = string.Empty;
 			}
+
+			txtContent.text += it.Current + " ";
 
 		}
 

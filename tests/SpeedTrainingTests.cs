@@ -80,6 +80,8 @@ public class SpeedTrainingTests : GameTest
 		startRun("Btn3min");
 		until("SpeedRememberTr/GuidePopup/group1/BtnOk");
 		click("SpeedRememberTr/GuidePopup/group1/BtnOk");
+		// A line holds seven words before the next one starts.
+		Assert.True(StandInHost.RunUntil(() => text("SpeedRememberTr/Content") == "Long long ago, there was an old ", 10), text("SpeedRememberTr/Content"));
 		StandInHost.Run(3f);
 		click("SpeedRememberTr/BtnClose");
 		Assert.Equal(StringsRes.get("TXT_CANCEL_TR"), message());
