@@ -13,7 +13,7 @@ public class StartRankupTest : MonoBehaviour
         if (btn != null)
         {
             // Disabled to block repeated taps while the check and download run; re-enabled on
-            // failure or after download, not on cancel.
+            // a failed check, after download, or when the download is cancelled or fails.
             btn.interactable = false;
         }
 
@@ -37,6 +37,10 @@ public class StartRankupTest : MonoBehaviour
         }, () => 
         {
             //cancel
+            if (btn != null)
+            {
+                btn.interactable = true;
+            }
         });
     }
 
