@@ -101,11 +101,11 @@ public class TrRecordContentView : MonoBehaviour {
     {
         if(record == null) initRecord();
 
-        if(i_record < record.getRecordItemCount()){
+        if(record != null && i_record < record.getRecordItemCount()){
             var data = record.getRecordRow(i_record);
             updateData(data);
         }
-        else
+        else if(txtDate)
         {
             txtDate.text = string.Empty;
         }
