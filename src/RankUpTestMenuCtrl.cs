@@ -84,6 +84,8 @@ public class RankUpTestMenuCtrl : UIFragmentContent {
 					source.loadFromJson(res.jsonNode["items"].AsArray, 0);
 					excuteRandomTest(source.items);
 				}
+				else
+					MessagePopup.popup(StringsRes.get("ERR_NET"));
 				wait_dlg.hide();
 			});
 
