@@ -75,8 +75,10 @@ public class SearchCtrl : MonoBehaviour
 				//一番上にスクロールさせる
 				this.GetComponentInChildren<ScrollRect>().normalizedPosition = new Vector2(0, 1);
 			}
-			// The wait dialog is hidden on failure too, but nothing else is shown to the user
-			// then.
+			else{
+				MessagePopup.popup(StringsRes.get("ERR_NET"), null);
+			}
+			// The wait dialog is hidden on failure too.
 			if(wait_dlg){
 				wait_dlg.hide();
 			}
