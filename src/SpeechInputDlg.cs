@@ -77,6 +77,7 @@ public class SpeechInputDlg : MonoBehaviour {
 		}
 
 		time_after_speech = 0f;
+		time_after_start = 0f;
 
 		#if UNITY_IPHONE
 		if(Application.platform == RuntimePlatform.IPhonePlayer){
