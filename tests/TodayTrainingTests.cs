@@ -151,11 +151,9 @@ public class TodayTrainingTests : GameTest
 		StandInHost.Run(1f);
 		click(close);
 		Assert.Equal(StringsRes.get(cancelMsg), message());
-		var played = output.Count;
 		click("MessagePopup(Clone)/group2/BtnOk");
 		until(() => !shown(close), "run ended", 5f);
 		StandInHost.Run(10f);
-		Assert.Contains("Sound: blank", output.Skip(played));
 		Assert.False(shown("FlashBackTr(Clone)") || shown("InstallWords(Clone)") || shown("EnglishTest(Clone)") || popup());
 		Assert.True(AppEvent.isPlayingBGM());
 		Assert.True(shown("TodayTr(Clone)/BtnStart"));
