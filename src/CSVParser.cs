@@ -78,12 +78,12 @@ public class CSVParser
 			if (onLine != null)
 				this.onLine(line_idx, line); 
 
-			string [] lines = line.Split(new char[]{','});
+			string [] cols = line.Split(new char[]{','});
 			int col_idx = 0;
 			bool is_break = false;
 
 			string last_col = string.Empty;
-			foreach(var l in lines) 
+			foreach(var l in cols) 
 			{
 				if (max_cols > 0 && col_idx >= max_cols)
 					break;

@@ -39,8 +39,8 @@ public class DataLib
 		string retStr = string.Empty;
 		if (arrs != null) {
 			bool isFirst = true;
-			foreach (int rate in arrs) {
-				retStr = retStr + (isFirst ? string.Empty : ","  )+ rate.ToString ();
+			foreach (int val in arrs) {
+				retStr = retStr + (isFirst ? string.Empty : ","  )+ val.ToString ();
 				if (isFirst) {
 					isFirst = false;
 				}

@@ -22,9 +22,9 @@ public class DownloadAllCtrl : MonoBehaviour
   /// </summary>
   private int MAX_DLC_NUM {
     get {
-        int seed = Defines.Build.APP_INFO.getMaxPhraseCount() / 50;
+        int full_packs = Defines.Build.APP_INFO.getMaxPhraseCount() / 50;
         int mod = Defines.Build.APP_INFO.getMaxPhraseCount() % 50;
-        return seed + (mod > 0 ? 1 : 0);
+        return full_packs + (mod > 0 ? 1 : 0);
     }
   }
 

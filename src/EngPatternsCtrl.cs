@@ -134,12 +134,12 @@ public class EngPatternsCtrl : UIFragmentContent {
 		}
 
 		EngTestData e_data = new EngTestData ();
-		System.Collections.Generic.List<EnglishPatternData.Item> q_int_list = new System.Collections.Generic.List<EnglishPatternData.Item> ();
+		System.Collections.Generic.List<EnglishPatternData.Item> q_item_list = new System.Collections.Generic.List<EnglishPatternData.Item> ();
 		// Draws 9 trial or 10 full distinct items; the probe moves forward past used items, so the
 		// items must number at least the question count or this loop never ends.
 		for (int i = 0; i < (UserData.instance.is_trial ? 9 : 10); i++) { //文型の数だけ出題リストを作成
 			int idx = Random.Range(0, item_list.Count);
-			while (q_int_list.Contains(item_list[idx])) {
+			while (q_item_list.Contains(item_list[idx])) {
 				idx = (idx + 1) % item_list.Count;
 			}
 
@@ -149,7 +149,7 @@ public class EngPatternsCtrl : UIFragmentContent {
 			q.snd_name = item.snd_jp;
 			q.correct = item.eng;
 			e_data.q_list.Add(q);
-			q_int_list.Add (item);
+			q_item_list.Add (item);
 			if (Defines.Build.DEBUG_MODE) {
 				Debug.Log ("q.text: " + q.text);
 				Debug.Log ("q.correct: " + q.correct);

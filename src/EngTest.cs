@@ -1001,9 +1001,9 @@ public class EngTest : TrainingCtrlBase
 			GameServerApi.Result result = new GameServerApi.Result(www);
 			if ( result.is_success )
 			{
-				WordDB testDB = new WordDB();
-				testDB.loadFromJson(result.jsonNode["items"].AsArray, level);
-				jumpToTestForStudyAgain(level, testDB);
+				WordDB db = new WordDB();
+				db.loadFromJson(result.jsonNode["items"].AsArray, level);
+				jumpToTestForStudyAgain(level, db);
 			}
 			else
 			{

@@ -58,8 +58,8 @@ public class FavoriteListDlg : MonoBehaviour {
 		var items = fav_data.items.Values;
 		int[] pnums = new int[items.Count];
 		int idx = 0;
-		foreach(var i in items){
-			pnums[idx++] = i.plays_num;
+		foreach(var fav in items){
+			pnums[idx++] = fav.plays_num;
 		}
 
 		// DLC numbers 1 to grade: grade 3 gives {1, 2, 3}; grade 0 gives an empty array.
@@ -69,12 +69,12 @@ public class FavoriteListDlg : MonoBehaviour {
 		}
 
 		// On failure the loading wheel stays shown and no rows are built.
-		GameServerApi.getInstance ().getContents (pnums, f => {
-			GameServerApi.Result r = new GameServerApi.Result(f);
+		GameServerApi.getInstance ().getContents (pnums, www => {
+			GameServerApi.Result res = new GameServerApi.Result(www);
 
-			if(r.is_success)
+			if(res.is_success)
 			{
-				plays_data.loadFromJson(r.jsonNode["items"].AsArray, 0);
+				plays_data.loadFromJson(res.jsonNode["items"].AsArray, 0);
 
 				// Rows are built only after the DLC check succeeds; the other path just hides the
 				// wheel.

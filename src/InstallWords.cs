@@ -667,13 +667,13 @@ public class InstallWords : TrainingCtrlBase {
 		}
 	}
 
-	IEnumerator excuteRecordAudio(WordData word, string rec_audio, bool play_both) {
+	IEnumerator excuteRecordAudio(WordData word, string rec_filename, bool play_both) {
 		// #1277 英語 + 録音された音も再生したい
 		if (play_both) {
 			yield return StartCoroutine(playWord(word, true, playConfig.playRate, true));
 		}
 		// #1364
-		yield return StartCoroutine(playAudioSource(word.level, rec_audio, playConfig.playRate, true));
+		yield return StartCoroutine(playAudioSource(word.level, rec_filename, playConfig.playRate, true));
 	}
 
 	/// <summary>
@@ -741,8 +741,8 @@ public class InstallWords : TrainingCtrlBase {
 	public void toggleFav(Button btn) {
 		// The button stays disabled until the server answers, or until the prompt is cancelled.
 		btn.interactable = false;
-		var from = this.examples[this.play_word_idx];
-		var added = this.favData.contains(from.pkidx);
+		var word = this.examples[this.play_word_idx];
+		var added = this.favData.contains(word.pkidx);
 		new MessagePopup.Builder()
 			.setMessage(added ? "お気に入りがら削除しますか？" : "お気に入りに追加しますか？")
 			.setOkButton(() => {
@@ -751,7 +751,7 @@ public class InstallWords : TrainingCtrlBase {
 				// failure leaves the state as it was and the user can retry.
 				if (!added) {
 					var item = new FavoriteData.Item();
-					item.plays_num = from.pkidx;
+					item.plays_num = word.pkidx;
 					GameServerApi.getInstance().addFavorite(new int[]{item.plays_num}, (www)=>{
 						var result = new GameServerApi.Result(www);
 						if (result.is_success) {
@@ -765,10 +765,10 @@ public class InstallWords : TrainingCtrlBase {
 						wait_dlg.hide();
 					} );
 				} else {
-					GameServerApi.getInstance().removeFavorite(new int[]{from.pkidx}, (www)=>{
+					GameServerApi.getInstance().removeFavorite(new int[]{word.pkidx}, (www)=>{
 						var result = new GameServerApi.Result(www);
 						if (result.is_success) {
-							this.favData.remove(from.pkidx);
+							this.favData.remove(word.pkidx);
 						} else {
 							// #1452 失敗の時はもう一度トライさせる
 							MessagePopup.popup(result.message);
@@ -786,10 +786,10 @@ public class InstallWords : TrainingCtrlBase {
 	// #1935
 	public void addFavorite_BatchMode(Button btn) {
 		btn.interactable = false;
-		var from = this.examples[this.play_word_idx];
+		var word = this.examples[this.play_word_idx];
 		// This only queues the word. playAll sends the whole queue once training ends, and nothing
 		// removes duplicates here.
-		this.addFavIdxs.Add(from.pkidx);
+		this.addFavIdxs.Add(word.pkidx);
 		this.icon_fav.gameObject.SetActive(true);
 	}
 

@@ -112,16 +112,16 @@ public class ItemControllerLimited_Plays : UIBehaviour, IInfiniteScrollSetup
 
 	public void OnUpdateItem(int itemCount, GameObject obj) {
 	    // update lv
-		int c = itemCount / 6;
+		int page = itemCount / 6;
 		// Item index minus exam slots gives the step, e.g. index 7 with startLevel 1 is 1 + (7 -
 		// 1) = step 7.
-		int step = startLevel + (itemCount - c);
+		int step = startLevel + (itemCount - page);
 
 		if(itemCount > 0 && (itemCount + 1) % 6 == 0)
 		{
 			// 昇級試験ボタンの実装
 			obj.SetActive(true);
-			itemController.updateItemForExam(itemCount, c, obj);
+			itemController.updateItemForExam(itemCount, page, obj);
 		}
 		else if(step <= 0)
 		{

@@ -104,8 +104,8 @@ public class PlaysLvSelector : MonoBehaviour
 		WaitDlg wait_dlg = WaitDlg.popup();
 		// Each step covers ten words, so step n starts at word (n-1)*10+1, e.g. step 3 fetches
 		// words 21 to 30.
-		int targetLv = (level-1)*10+1;
-		GameServerApi.getInstance().getContents(targetLv, 10, (www)=>
+		int from_idx = (level-1)*10+1;
+		GameServerApi.getInstance().getContents(from_idx, 10, (www)=>
 			{
 				var res = new GameServerApi.Result(www);
 				if(res.is_success)

@@ -137,8 +137,8 @@ public class RankUpTestMenuCtrl : UIFragmentContent {
 		int target_lv = getMinLvInRank (curr_rank);
 		// Rank-up content starts at the first word of the lowest tested level and fetches 50
 		// words, ten per level.
-		int report_in_speak = (target_lv-1)*10+1;
-		GameServerApi.getInstance().getContents(report_in_speak, 50, (www)=>
+		int from_idx = (target_lv-1)*10+1;
+		GameServerApi.getInstance().getContents(from_idx, 50, (www)=>
 			{
 				var res = new GameServerApi.Result(www);
 				if(res.is_success)
@@ -186,13 +186,13 @@ public class RankUpTestMenuCtrl : UIFragmentContent {
 
 		UserData.instance.trRecords.rankup_test_corrects = 0;
 		int cnt = 1;
-		for (int i = getMaxLvInRank(curr_rank), t = getMinLvInRank(curr_rank); t <= i; t++) {
+		for (int max_lv = getMaxLvInRank(curr_rank), lv = getMinLvInRank(curr_rank); lv <= max_lv; lv++) {
 			BundleParams b2 = new BundleParams();
-			b2.put (BundleParams.Params.LV, t);
+			b2.put (BundleParams.Params.LV, lv);
 			b2.put (BundleParams.Params.RANKUP_TEST, curr_rank);
 			// Every level but the last continues the sequence; only the last one checks clearing.
-			b2.put (BundleParams.Params.CONTINUE, t < i);
-			b2.put (BundleParams.Params.CHECK_CLEAR, t == i);
+			b2.put (BundleParams.Params.CONTINUE, lv < max_lv);
+			b2.put (BundleParams.Params.CHECK_CLEAR, lv == max_lv);
 			b2.put (BundleParams.Params.COUNT, cnt++);
 			b2.put (BundleParams.Params.CANCEL_MSG, StringsRes.get("TXT_CANCEL_ENGTEST_RANKUP"));
 

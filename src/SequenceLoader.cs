@@ -170,10 +170,10 @@ public class SequenceableLoader
                 Debug.Log("prefab: " + seqObj);
 		
             if (seqObj) {
-                SequenceCtrlBase b = i_seq.Current.getPrefab().GetComponent<SequenceCtrlBase>();
-                if (b != null)
+                SequenceCtrlBase ctrl = i_seq.Current.getPrefab().GetComponent<SequenceCtrlBase>();
+                if (ctrl != null)
                 {
-                    b.setSequence(i_seq.Current);
+                    ctrl.setSequence(i_seq.Current);
                 }
             }
 

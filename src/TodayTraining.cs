@@ -251,15 +251,15 @@ public class TodayTraining : UIFragmentContent
     {
         var wait_dlg = WaitDlg.popup(null);
 
-        int grade = UserData.instance.getTodayTrainingLv();
-        int begin = (grade - 1) * 10 + 1;
+        int lv = UserData.instance.getTodayTrainingLv();
+        int begin = (lv - 1) * 10 + 1;
         GameServerApi.getInstance().getContents(begin, 10, (WWW www) =>
         {
             var result = new GameServerApi.Result(www);
             if (result.is_success)
             {
                 var data = new WordDB();
-                data.loadFromJson(result.jsonNode["items"].AsArray, grade);
+                data.loadFromJson(result.jsonNode["items"].AsArray, lv);
 
                 DownloadManager.instance.showCheckDlcPopup3(data.items, () =>
                 {

@@ -125,9 +125,9 @@ public class TopMenuCtrl : UIFragmentContent
 			disp.refresh ();
 		}
 
-		ShowWhenNoBrain showOnPayer = GameObject.FindObjectOfType<ShowWhenNoBrain> ();
-		if(!!showOnPayer)
-			showOnPayer.refresh ();
+		ShowWhenNoBrain showWhenNoBrain = GameObject.FindObjectOfType<ShowWhenNoBrain> ();
+		if(!!showWhenNoBrain)
+			showWhenNoBrain.refresh ();
 
 		ShowStudyRate showRate = GameObject.FindObjectOfType<ShowStudyRate> ();
 		if(!!showRate)

@@ -137,9 +137,9 @@ public class TrainingResult : TrainingCtrlBase {
         
     string getNewSkillName()
     {
-        var ea = new CharacterSound();
-        ea.load();
-        return ea.getSkillName();
+        var charSound = new CharacterSound();
+        charSound.load();
+        return charSound.getSkillName();
     }
 
 }
