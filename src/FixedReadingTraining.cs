@@ -53,8 +53,7 @@ public class FixedReadingTraining : TrainingCtrlBase {
 		for (int spd_lv=0; spd_lv < play_times.Length; spd_lv++) {
 			txtGuide.text = msgs[spd_lv];
 
-			string[] strs =
-"Long long ago, there was an old man and his wife living in harmony at the foot of a mountain. One day, as usual, the old man went up the mountain to do farmwork and his wife went to the river to do the laundry."
+			string[] strs = Defines.DATA_SPD_READING
 				.Split(' ');
 			var en = strs.GetEnumerator();
 

@@ -47,19 +47,19 @@ public class GameServerApi : ServerAPI {
 		form.AddField ("macaddr", SystemInfo.deviceUniqueIdentifier);
 		if (Defines.Build.APP_INFO.isSmartEnglishApp())
 		{
-			form.AddField ("ver", "1.63");
-			form.AddField ("ver_code", 119);
+			form.AddField ("ver", Defines.APP_VERSION);
+			form.AddField ("ver_code", Defines.APP_VERCODE);
 			form.AddField ("course", Defines.Build.APP_INFO.getCourse());
 		}
 		else
 		{
-			form.AddField ("version", "1.63");
-			form.AddField ("vercode", 119);
+			form.AddField ("version", Defines.APP_VERSION);
+			form.AddField ("vercode", Defines.APP_VERCODE);
 		}
 
 		if (Defines.Build.DEBUG_MODE) {
 			Debug.Log ("device: " + getDeciveSig() + "\ndeviceModel: " + SystemInfo.deviceModel + "macaddr: " + SystemInfo.deviceUniqueIdentifier +
-			           "\nversion: 1.63\nvercode: " + 119);
+			           "\nversion: 1.63\nvercode: " + Defines.APP_VERCODE);
 		}
 		
 		if (withIdPass) {

@@ -141,7 +141,7 @@ public class SpeedRememberTraining : TrainingCtrlBase
 		txtContent.gameObject.SetActive (true);
 		txtContent.text = string.Empty;
 
-		string[] words = ("Long long ago, there was an old man and his wife living in harmony at the foot of a mountain. One day, as usual, the old man went up the mountain to do farmwork and his wife went to the river to do the laundry.").Split (new char[]{ ' ' });
+		string[] words = Defines.DATA_SPD_READING.Split (new char[]{ ' ' });
 
 		// Splitting on single spaces keeps punctuation attached to the words.
 		IEnumerator it = words.GetEnumerator ();

@@ -19,10 +19,10 @@ public class VersionView : MonoBehaviour
 		// The trial build shows its own label, pushed down two lines.
 		if ( Defines.Build.APP_INFO.isTrial() )
 		{
-			txtVersion.text = "\n\n"+ string.Format( format, "1.63", "体験版" );
+			txtVersion.text = "\n\n"+ string.Format( format, Defines.APP_VERSION, "体験版" );
 			return;
 		}
 
-		txtVersion.text = string.Format( format, "1.63", Defines.Build.APP_INFO.getCourse() );
+		txtVersion.text = string.Format( format, Defines.APP_VERSION, Defines.Build.APP_INFO.getCourse() );
 	}
 }
