@@ -16,8 +16,7 @@ public class EngPatternsCtrl : UIFragmentContent {
 	public static EngPatternsCtrl create()
 	{
 		GameObject go = Util.loadPrefabToUIRoot ("EngTr_Patterns");
-		EngPatternsCtrl engPatterns = go.GetComponent<EngPatternsCtrl> ();
-		return engPatterns;
+		return go.GetComponent<EngPatternsCtrl> ();
 	}
 
 	// Use this for initialization

@@ -129,8 +129,7 @@ public class EngTest : TrainingCtrlBase
 	public static EngTest show()
 	{
 		GameObject go = raldano.Util.loadPrefabToUIRoot("EnglishTest");
-		EngTest scr = go.GetComponent<EngTest>();
-		return scr;
+		return go.GetComponent<EngTest>();
 	}
 	
 	// Update is called once per frame
@@ -482,7 +481,7 @@ public class EngTest : TrainingCtrlBase
 
 		// Scores are fractions of the full list; with 10 questions, 8 correct is 0.8 and clears
 		// the normal test (> 0.79), and 7 correct is 0.7 and clears a pattern test (> 0.65).
-		float correct_percent = (float)correct_cnt / (float)testDB.q_list.Count;
+		float correct_percent = (float)correct_cnt / testDB.q_list.Count;
 
 		if ( is_rankup_mode )
 		{
@@ -588,7 +587,7 @@ public class EngTest : TrainingCtrlBase
 	{
 		// Rank cut-offs: all correct S, 90% A, 70% B, 50% C, 40% D, otherwise E; with 10
 		// questions, 7 gives B.
-		float percent = (float)correct_cnt / (float)testDB.q_list.Count;
+		float percent = (float)correct_cnt / testDB.q_list.Count;
 		
 		if ( percent >= 1f )
 		{
@@ -755,8 +754,7 @@ public class EngTest : TrainingCtrlBase
 	// BGM
 	BGMPlayer getBgmPlayer()
 	{
-		BGMPlayer cpnt = testBoard.Find(is_rankup_mode ? "BGM_RANKUP" : "BGM_NORMAL").GetComponent<BGMPlayer>();
-		return cpnt;
+		return testBoard.Find(is_rankup_mode ? "BGM_RANKUP" : "BGM_NORMAL").GetComponent<BGMPlayer>();
 	}
 	
 	public void hideBoard()

@@ -49,7 +49,7 @@ public class EnglishTrCtrl : UIFragmentContent { //EnglishTr.unityを管理す�
 
 		raldano.Util.fadeout (100);
 
-		GameObject go = raldano.Util.loadPrefabToUIRoot("PlayerMenu");
+		raldano.Util.loadPrefabToUIRoot("PlayerMenu");
 
 		if (btn) {
 			btn.interactable = true;

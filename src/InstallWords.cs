@@ -69,8 +69,7 @@ public class InstallWords : TrainingCtrlBase {
 
 	public static InstallWords show() {
 		var obj = Util.loadPrefabToUIRoot("InstallWords");
-		var ret = obj.GetComponent<InstallWords>();
-		return ret;
+		return obj.GetComponent<InstallWords>();
 	}
 
 	// #1897 : お気に入り一覧をサーバから再取得する
@@ -397,13 +396,11 @@ public class InstallWords : TrainingCtrlBase {
 		if (Defines.Build.DEBUG_MODE) {
 			Debug.Log("getResourcePath lv: " + word_lv + " / word.level: " + word.level);
 		}
-		var path = Defines.Path.getTrDataPathByLv(word_lv);
-		return path;
+		return Defines.Path.getTrDataPathByLv(word_lv);
 	}
 
 	string getResourcePath(int level) {
-		var path = Defines.Path.getTrDataPathByLv(level);
-		return path;
+		return Defines.Path.getTrDataPathByLv(level);
 	}
 
 	//
@@ -613,8 +610,7 @@ public class InstallWords : TrainingCtrlBase {
 	string getRecFilePath(WordData data) {
 		// There is one file per word, keyed by pkidx, so a new take overwrites the previous
 		// recording of that word.
-		var filename = Defines.Path.RECORD_PATH + data.pkidx + ".wav";
-		return filename;
+		return Defines.Path.RECORD_PATH + data.pkidx + ".wav";
 	}
 
 	public void stopRecordAudio() {
@@ -849,8 +845,7 @@ public class InstallWords : TrainingCtrlBase {
 		}
 		// #1693 : 音声認識しているとき黒くなる問題
 		AppEvent.ENABLE_REFRESH_AFTER_RETURN = false;
-		var cur = Application.platform;
-		switch (cur) {
+		switch (Application.platform) {
 		case RuntimePlatform.Android:
 			// Android reports its result by message to this object's onSpeechResponse, and the
 			// button is re-enabled at once.

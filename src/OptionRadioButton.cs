@@ -21,8 +21,7 @@ public class OptionRadioButton : MonoBehaviour {
 
     void Start()
     {
-        bool b = PlayerPrefs.GetInt(prefName, defaultIsTrue ? 1 : 0) == 1;
-        refresh(b);
+        refresh(PlayerPrefs.GetInt(prefName, defaultIsTrue ? 1 : 0) == 1);
     }
 
     public void refresh(bool selected)

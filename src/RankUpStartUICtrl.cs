@@ -9,8 +9,7 @@ public class RankUpStartUICtrl : MonoBehaviour
 
 	public static RankUpStartUICtrl create(Transform parent) {
 		var prefab = Util.loadPrefab(PREFAB_NAME, parent, true);
-		var c = prefab.GetComponent<RankUpStartUICtrl> ();
-		return c;
+		return prefab.GetComponent<RankUpStartUICtrl> ();
 	}
 	void Start()
 	{

@@ -21,8 +21,7 @@ public class RegisterWebView : MonoBehaviour
 
 	public static RegisterWebView create(){
 		GameObject obj = raldano.Util.loadPrefabToUIRoot("RegisterWebView", true);
-		RegisterWebView ctrl = obj.GetComponent<RegisterWebView>();
-		return ctrl;
+		return obj.GetComponent<RegisterWebView>();
 	}
 
 	private void init(){

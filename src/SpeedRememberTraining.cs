@@ -70,7 +70,7 @@ public class SpeedRememberTraining : TrainingCtrlBase
 
         // Long version plays each step for 25 seconds, short for 12, so the whole drill runs about
         // 75 or 36 seconds plus the beeps.
-        bool long_ver = (bool)bundle.get<bool>(BundleParams.Params.LONG_VER, false);
+        bool long_ver = bundle.get<bool>(BundleParams.Params.LONG_VER, false);
 
         float play_time = long_ver ? 25f : 12f;
 

@@ -220,14 +220,13 @@ public class TrainingCtrlBase : SequenceCtrlBase
 
 	protected virtual string getCancelReturnPrefab()
 	{
-		string prefab = (string)bundle.get<string>(BundleParams.Params.CANCEL_TO, null);
-		return prefab;
+		return bundle.get<string>(BundleParams.Params.CANCEL_TO, null);
 	}
 
 
 	public virtual void cancelTraining()
 	{
-        string cancel_msg = (string)bundle.get<string>(BundleParams.Params.CANCEL_MSG, string.Empty);
+        string cancel_msg = bundle.get<string>(BundleParams.Params.CANCEL_MSG, string.Empty);
 
         if (Defines.Build.DEBUG_MODE)
         {

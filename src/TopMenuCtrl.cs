@@ -40,7 +40,7 @@ public class TopMenuCtrl : UIFragmentContent
 			btn.interactable = false;
 
 		Util.fadeout (100);
-		GameObject popup = raldano.Util.loadPrefabToUIRoot("PlayerMenu", true);
+		raldano.Util.loadPrefabToUIRoot("PlayerMenu", true);
 
 		if(!!btn)
 			btn.interactable = true;

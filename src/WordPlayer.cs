@@ -276,9 +276,7 @@ public class WordPlayer : MonoBehaviour
 
 									yield return www;
 			
-									var audio_clip = www.GetAudioClip();
-			
-									player.clip = audio_clip;
+									player.clip = www.GetAudioClip();
 									// Pitch sets the speed here, so speeding up also raises the
 									// voice.
 									player.pitch = play_rate+add_rate;
