@@ -135,7 +135,6 @@ public class CircleDrawer : MonoBehaviour
 
     void Update()
     {
-        Vector3 pos;
         float theta = 0f;
         for (int i = 0; i < size; i++)
         {
@@ -148,8 +147,7 @@ public class CircleDrawer : MonoBehaviour
             // LineRenderer is fed world coordinates here.
             x += gameObject.transform.position.x;
             y += gameObject.transform.position.y;
-            pos = new Vector3(x, y, 0f);
-            lineRenderer.SetPosition(i, pos);
+            lineRenderer.SetPosition(i, new Vector3(x, y, 0f));
         }
     }
 
@@ -190,7 +188,7 @@ public class EngPatternListItem : MonoBehaviour
             : Settings.instance.last_played_engpattern_id_adv;
         if (count >= 1)
         {
-            cells[3].text = StringsRes.format("FMT_N_COUNT", new object[] { count });
+            cells[3].text = StringsRes.format("FMT_N_COUNT", count);
         }
         else
         {
@@ -358,7 +356,7 @@ public class EngSpkTest : TrainingCtrlBase
                 }
                 else
                 {
-                    SpeechInputDlg.popup("正解を英語で回答してください", null, new Action<string>(onSpeechResponse), () =>
+                    SpeechInputDlg.popup("正解を英語で回答してください", null, onSpeechResponse, () =>
                     {
                         btn.interactable = true;
                     });
@@ -542,7 +540,7 @@ public class EngSpkTest : TrainingCtrlBase
         result.totalCount = testSource.q_list.Count;
         // An empty question list gives 0/0 = NaN here, and isClear is false because NaN > 0.79 is
         // false. With 10 questions, 8 correct (0.8) is the lowest clear.
-        float rate = (float)correct_cnt / (float)testSource.q_list.Count;
+        float rate = (float)correct_cnt / testSource.q_list.Count;
         result.isClear = rate > 0.79f;
         result.isLevelUp = is_level_up;
         result.level = loaded_level;
@@ -557,8 +555,8 @@ public class EngSpkTest : TrainingCtrlBase
         {
             new MessagePopup.Builder()
                 .setMessage(StringsRes.get("MSG_JUMP_SPEAK_TR"))
-                .setOkButton(new Action(jumpToSpeakTraining))
-                .setCancelButton(new Action(moveNextSequence))
+                .setOkButton(jumpToSpeakTraining)
+                .setCancelButton(moveNextSequence)
                 .popup();
         };
     }
@@ -575,8 +573,7 @@ public class EngSpkTest : TrainingCtrlBase
         trainingBundle.put<bool>(BundleParams.Params.PRONUNCIATION_MODE, true);
         trainingBundle.put<string>(BundleParams.Params.CANCEL_MSG, StringsRes.get("TXT_CANCEL_INSTALL_WORDS_PRONUN"));
         trainingBundle.put<List<WordData>>(BundleParams.Params.DATA, source);
-        TrainingSequence sequence = new TrainingSequence("InstallWords", trainingBundle);
-        loader.push(sequence);
+        loader.push(new TrainingSequence("InstallWords", trainingBundle));
         loader.startSequence();
         // The pronunciation training sequence is queued before this screen moves to its next
         // sequence.
