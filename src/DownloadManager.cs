@@ -581,18 +581,18 @@ public class DownloadManager : MonoBehaviour
     public void downloadEngRankContents(int rank, bool down_with_img, Action onDownloaded, Action onError)
     {
         var dlc_prefix = Defines.Build.APP_INFO.getDataZipPrefix();
-        var eng_level = UserData.instance.getDlcNumByRank(rank);
+        var grade = UserData.instance.getDlcNumByRank(rank);
 
-        var zip1 = string.Format(dlc_prefix + "csv{0:000}.zip", eng_level); //csv{0:000}
-        var zip2 = string.Format(dlc_prefix + "img{0:000}.zip", eng_level); //img{0:000}
+        var zip1 = string.Format(dlc_prefix + "csv{0:000}.zip", grade); //csv{0:000}
+        var zip2 = string.Format(dlc_prefix + "img{0:000}.zip", grade); //img{0:000}
         string zip3;
         if (Defines.Environment.is_standalone)
         {
-            zip3 = string.Format(dlc_prefix + "snd{0:000}_ogg.zip", eng_level); //snd{0:000}
+            zip3 = string.Format(dlc_prefix + "snd{0:000}_ogg.zip", grade); //snd{0:000}
         }
         else
         {
-            zip3 = string.Format(dlc_prefix + "snd{0:000}.zip", eng_level); //snd{0:000}
+            zip3 = string.Format(dlc_prefix + "snd{0:000}.zip", grade); //snd{0:000}
         }
 
         var content_exists = true;
@@ -614,7 +614,7 @@ public class DownloadManager : MonoBehaviour
             content_info.csv_zip = "eng_csv/" + zip1;
             content_info.img_zip = "eng_image/" + zip2;
             content_info.sound_zip = "eng_sound/" + zip3;
-            content_info.grade = eng_level;
+            content_info.grade = grade;
 
             // Overwrite is off, so archives already present and valid are reported as done without
             // downloading.

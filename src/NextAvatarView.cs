@@ -37,10 +37,10 @@ public class NextAvatarView : MonoBehaviour {
             UnityEngine.Debug.Log("load avatar: " + filename);
         }
 
-        var img = SpriteLoader.loadOrFindSprite(Defines.Path.BASIC_DATA + filename);
-        if(img){
+        var sprite = SpriteLoader.loadOrFindSprite(Defines.Path.BASIC_DATA + filename);
+        if(sprite){
             Image img_target = getImageComponet();
-            img_target.sprite = img;
+            img_target.sprite = sprite;
             img_target.color = Color.black;
         }
         App.clearUnused();
