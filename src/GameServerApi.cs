@@ -59,7 +59,7 @@ public class GameServerApi : ServerAPI {
 
 		if (Defines.Build.DEBUG_MODE) {
 			Debug.Log ("device: " + getDeciveSig() + "\ndeviceModel: " + SystemInfo.deviceModel + "macaddr: " + SystemInfo.deviceUniqueIdentifier +
-			           "\nversion: 1.63\nvercode: " + Defines.APP_VERCODE);
+			           "\nversion: " + Defines.APP_VERSION + "\nvercode: " + Defines.APP_VERCODE);
 		}
 		
 		if (withIdPass) {
