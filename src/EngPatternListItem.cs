@@ -114,14 +114,14 @@ public class EngPatternListItem : MonoBehaviour
         }
 
         BundleParams bundle = new BundleParams();
-        bundle.put<PatternRecord>(BundleParams.Params.RECORD, Settings.instance.pattern_opt_basic
+        bundle.put(BundleParams.Params.RECORD, Settings.instance.pattern_opt_basic
             ? UserData.instance.trRecords.pattern_record
             : UserData.instance.trRecords.pattern_adv_record);
-        bundle.put<List<WordData>>(BundleParams.Params.DATA, words);
-        bundle.put<int>(BundleParams.Params.PATTERN_ID, pattern.group_id);
-        bundle.put<EngTest.PlayType>(BundleParams.Params.PLAY_TYPE, Settings.instance.eng_test_settings.play_type);
-        bundle.put<float>(BundleParams.Params.SPEED, Settings.instance.eng_test_settings.play_rate);
-        bundle.put<int>(BundleParams.Params.LOOP, Settings.instance.eng_test_settings.loop_count);
+        bundle.put(BundleParams.Params.DATA, words);
+        bundle.put(BundleParams.Params.PATTERN_ID, pattern.group_id);
+        bundle.put(BundleParams.Params.PLAY_TYPE, Settings.instance.eng_test_settings.play_type);
+        bundle.put(BundleParams.Params.SPEED, Settings.instance.eng_test_settings.play_rate);
+        bundle.put(BundleParams.Params.LOOP, Settings.instance.eng_test_settings.loop_count);
         loader.push(new TrainingSequence("InstallWords", bundle));
         loader.startSequence();
         AppEvent.pauseBGM();

@@ -266,13 +266,13 @@ public class EngSpkTest : TrainingCtrlBase
         Settings.instance.eng_opt_pron = true;
         SequenceableLoader loader = new SequenceableLoader();
         BundleParams trainingBundle = new BundleParams();
-        trainingBundle.put<int>(BundleParams.Params.LV, loaded_level);
-        trainingBundle.put<EngTest.PlayType>(BundleParams.Params.PLAY_TYPE, Settings.instance.eng_test_settings.play_type);
-        trainingBundle.put<float>(BundleParams.Params.SPEED, Settings.instance.eng_test_settings.play_rate);
-        trainingBundle.put<int>(BundleParams.Params.LOOP, Settings.instance.eng_test_settings.loop_count);
-        trainingBundle.put<bool>(BundleParams.Params.PRONUNCIATION_MODE, true);
-        trainingBundle.put<string>(BundleParams.Params.CANCEL_MSG, StringsRes.get("TXT_CANCEL_INSTALL_WORDS_PRONUN"));
-        trainingBundle.put<List<WordData>>(BundleParams.Params.DATA, source);
+        trainingBundle.put(BundleParams.Params.LV, loaded_level);
+        trainingBundle.put(BundleParams.Params.PLAY_TYPE, Settings.instance.eng_test_settings.play_type);
+        trainingBundle.put(BundleParams.Params.SPEED, Settings.instance.eng_test_settings.play_rate);
+        trainingBundle.put(BundleParams.Params.LOOP, Settings.instance.eng_test_settings.loop_count);
+        trainingBundle.put(BundleParams.Params.PRONUNCIATION_MODE, true);
+        trainingBundle.put(BundleParams.Params.CANCEL_MSG, StringsRes.get("TXT_CANCEL_INSTALL_WORDS_PRONUN"));
+        trainingBundle.put(BundleParams.Params.DATA, source);
         loader.push(new TrainingSequence("InstallWords", trainingBundle));
         loader.startSequence();
         // The pronunciation training sequence is queued before this screen moves to its next

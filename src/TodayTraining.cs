@@ -123,14 +123,14 @@ public class TodayTraining : UIFragmentContent
             found = records.find(begin_d, end_d);
             if (found != null)
             {
-                result.Add(new PastStudyInfo(found.level, StringsRes.format("FMT_STUDY_AGAIN_INFO", StringsRes.@get("TXT_1MONTH"), found.level)));
+                result.Add(new PastStudyInfo(found.level, StringsRes.format("FMT_STUDY_AGAIN_INFO", StringsRes.get("TXT_1MONTH"), found.level)));
             }
             begin_d = today.AddDays(-16);
             end_d = today.AddDays(-14);
             found = records.find(begin_d, end_d);
             if (found != null)
             {
-                result.Add(new PastStudyInfo(found.level, StringsRes.format("FMT_STUDY_AGAIN_INFO", StringsRes.@get("TXT_2WEEK"), found.level)));
+                result.Add(new PastStudyInfo(found.level, StringsRes.format("FMT_STUDY_AGAIN_INFO", StringsRes.get("TXT_2WEEK"), found.level)));
             }
             // This checks only the two-week lookup, so a one-month hit does not stop the one-week
             // check.
@@ -143,7 +143,7 @@ public class TodayTraining : UIFragmentContent
                 Debug.Log("end_d: " + end_d.Month + "-" + end_d.Day);
                 if (found != null)
                 {
-                    result.Add(new PastStudyInfo(found.level, StringsRes.format("FMT_STUDY_AGAIN_INFO", StringsRes.@get("TXT_1WEEK"), found.level)));
+                    result.Add(new PastStudyInfo(found.level, StringsRes.format("FMT_STUDY_AGAIN_INFO", StringsRes.get("TXT_1WEEK"), found.level)));
                 }
             }
         }
