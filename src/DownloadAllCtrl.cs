@@ -30,8 +30,7 @@ public class DownloadAllCtrl : MonoBehaviour
 
   public static DownloadAllCtrl create(){
     GameObject obj = Util.loadPrefabToUIRoot("DownloadAllPopup", true);
-    DownloadAllCtrl ctrl = obj.GetComponent<DownloadAllCtrl>();
-    return ctrl;
+    return obj.GetComponent<DownloadAllCtrl>();
   }
 
   public void startDownload(){

@@ -206,8 +206,7 @@ public class GameServerApi : ServerAPI {
 		
 		// The first recorded reading speed is sent alongside the current one so the server can
 		// compare them.
-		var startRecord = UserData.instance.trRecords.brainDoc_record.getFirstReadSpeed();
-		form.AddField ("first_brain_speed", startRecord);
+		form.AddField ("first_brain_speed", UserData.instance.trRecords.brainDoc_record.getFirstReadSpeed());
 
 		this.HttpPost(SEND_TOTAL_RECORD, form, response);
 	}

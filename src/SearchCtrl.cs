@@ -14,8 +14,7 @@ public class SearchCtrl : MonoBehaviour
 
 	public static SearchCtrl create(){
 		GameObject obj = raldano.Util.loadPrefabToUIRoot("Search", true);
-		SearchCtrl result = obj.GetComponent<SearchCtrl>();
-		return result;
+		return obj.GetComponent<SearchCtrl>();
 	}
 
 	// Use this for initialization

@@ -369,8 +369,7 @@ public class TodayTraining : UIFragmentContent
     public static TodayTraining show()
     {
         GameObject obj = Util.loadPrefabToUIRoot(PREFAB_NAME, true);
-        TodayTraining ctrl = obj.GetComponent<TodayTraining>();
-        return ctrl;
+        return obj.GetComponent<TodayTraining>();
     }
 
     public void openSettings()
